@@ -21,7 +21,7 @@ namespace RalnoNex
         {
             { "SUCCESS",            ActivationResult.Activated },
             { "DATABASE_ERROR",     ActivationResult.ConnectionError },
-            { "KEY_ALREADY_USED",   ActivationResult.KeyAlreadyInUse },
+            { "KEY_ALREADY_USED",   ActivationResult.RepeatedKey },
             { "INVALID_KEY",        ActivationResult.InvalidKey },
             { "DATA_ERROR",         ActivationResult.UnkownError }
         };

@@ -576,14 +576,14 @@ namespace RalnoNex
                 var messageType = (MessageType)msg.What;
                 switch (messageType)
                 {
-                    case MessageType.MessageRead:
+                    case MessageType.COMMAND_RECEIVED:
                         // The response arrives as JSON in the bundle under "response_command" and
                         // is rebuilt into a DataField before dispatch.
                         var readCommand = Newtonsoft.Json.JsonConvert.DeserializeObject<DataField>(msg.Data.GetString("response_command"));
                         _configHart.OnCommandReceived(readCommand);
                         break;
 
-                    case MessageType.MessageCommunicationError:
+                    case MessageType.HART_COMMUNICATION_ERROR:
                         Log.Info(TAG, "HART_COMMUNICATION_ERROR");
                         // Errors are reported as a DataField carrying the source tag of the failed
                         // request, so they reach the same page listener as a normal reply would.
@@ -593,41 +593,39 @@ namespace RalnoNex
 
                         var commErrorType = (HARTErrorType)msg.Arg1;
                         // Maps known error codes to themselves; any other Arg1 value becomes
-                        // Undefined instead of an unnamed enum value.
+                        // UNKNOWN_EXCEPTION instead of an unnamed enum value.
                         communicationError.CommunicationErrorType = commErrorType switch
                         {
-                            HARTErrorType.CrcError => HARTErrorType.CrcError,
-                            HARTErrorType.NoResponseFromLoop => HARTErrorType.NoResponseFromLoop,
-                            HARTErrorType.TimeOutError => HARTErrorType.TimeOutError,
-                            HARTErrorType.DisconnectedCableError => HARTErrorType.DisconnectedCableError,
-                            _ => HARTErrorType.Undefined,
+                            HARTErrorType.CHECKSUM_ERROR => HARTErrorType.CHECKSUM_ERROR,
+                            HARTErrorType.NO_RESPONSE => HARTErrorType.NO_RESPONSE,
+                            HARTErrorType.COMMUNICATION_STATUS_ERROR => HARTErrorType.COMMUNICATION_STATUS_ERROR,
+                            HARTErrorType.IO_EXCEPTION => HARTErrorType.IO_EXCEPTION,
+                            _ => HARTErrorType.UNKNOWN_EXCEPTION,
                         };
                         var commError = communicationError;
                         _configHart.OnCommandReceived(commError);
                         break;
 
-                    case MessageType.MessageStateChange:
+                    case MessageType.CONNECTION_STATE_CHANGE:
                         Log.Info(TAG, "MESSAGE_STATE_CHANGE: " + msg.Arg1);
                         var connectionState = (ConnectionState)msg.Arg1;
                         switch (connectionState)
                         {
-                            case ConnectionState.Connected: break;
-                            case ConnectionState.Connecting: break;
-                            case ConnectionState.Disconnected:
-                                break;
-                            case ConnectionState.Other:
+                            case ConnectionState.STATE_CONNECTED: break;
+                            case ConnectionState.STATE_CONNECTING: break;
+                            case ConnectionState.STATE_CONNECTION_LOST:
                                 break;
                         }
                         break;
 
-                    case MessageType.MessageConnectionProblem:
+                    case MessageType.CONNECTION_PROBLEM:
                         Log.Info(TAG, "MESSAGE_CONNECTION_PROBLEM: " + msg.Arg1);
                         var state = (ConnectionState)msg.Arg1;
                         // Only the Disconnected state leaves the screen; other non-connected
                         // states are only logged.
-                        if (state != ConnectionState.Connected)
+                        if (state != ConnectionState.STATE_CONNECTED)
                         {
-                            if (state == ConnectionState.Disconnected)
+                            if (state == ConnectionState.STATE_CONNECTION_LOST)
                             {
                                 _configHart.mCommManager.Disconnect();
                                 Toast.MakeText(_configHart, Resource.String.app_connection_problem, ToastLength.Short).Show();
@@ -659,7 +657,7 @@ namespace RalnoNex
             {
                 // Detach broadcasts are ignored for Bluetooth links; only a USB connection is
                 // closed by this receiver.
-                if (_configHart.mCommManager.CommunicationType != CommunicationType.Usb)
+                if (_configHart.mCommManager.CommunicationType != CommunicationType.USB)
                     return;
 
                 _configHart.mCommManager.Disconnect();

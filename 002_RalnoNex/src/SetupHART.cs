@@ -472,7 +472,7 @@ namespace RalnoNex {
 
 				switch (messageType) {
 
-					case MessageType.MessageRead:
+					case MessageType.COMMAND_RECEIVED:
 						// Get response string and create object to be used in acts
 						var jsonRes 
 							= msg.Data.GetString("response_command");
@@ -487,7 +487,7 @@ namespace RalnoNex {
 						break;
 
 					// Error no response - receiving new errors
-					case MessageType.ErrorNoResponse:
+					case MessageType.HART_COMMUNICATION_ERROR:
 
 						// Timeout exception in 743 modem
 						Log.Info(TAG, "CONNECTION_PROBLEM");
@@ -505,15 +505,15 @@ namespace RalnoNex {
 						break;
 
 					// Error no connection - should disconnect and terminate
-					case MessageType.ErrorConnection:
+					case MessageType.CONNECTION_PROBLEM:
 
 						Log.Info(TAG, "MESSAGE_CONNECTION_PROBLEM: " + msg.Arg1);
 						var errState = (ConnectionState) msg.Arg1;
 
 						// Only errors and lost connections close the activity; other states in
 						// this message are logged only.
-						if (errState == ConnectionState.ConnectionError ||
-							errState == ConnectionState.ConnectionLost) {
+						if (errState == ConnectionState.STATE_CONNECTION_FAIL ||
+							errState == ConnectionState.STATE_CONNECTION_LOST) {
 
 							// Disconnect and close and return to the setupConnAct
 							_setupHart.mCommManager.Disconnect();
@@ -528,7 +528,7 @@ namespace RalnoNex {
 
 						break;
 
-					case MessageType.StateChange:
+					case MessageType.CONNECTION_STATE_CHANGE:
 						// Log message to debug
 						Log.Info(TAG, "MESSAGE_STATE_CHANGE: " + msg.Arg1);
 						var state = (ConnectionState) msg.Arg1;
@@ -536,10 +536,8 @@ namespace RalnoNex {
 						// No connection state needs action here; the states are listed only so
 						// they are recognized.
 						switch (state) {
-							case ConnectionState.Connected:
-							case ConnectionState.Connecting:
-							case ConnectionState.Connected815Handshake:
-							case ConnectionState.Connected815Pass:
+							case ConnectionState.STATE_CONNECTED:
+							case ConnectionState.STATE_CONNECTING:
 								break;
 						}
 						break;

@@ -21,6 +21,14 @@ namespace RalnoNex
             // false.
             return float.TryParse(stringToParse.Replace(',', '.'), style, provider, out result);
         }
+
+        /// <summary>
+        /// The same parse with the style and provider that the other callers pass.
+        /// </summary>
+        public static bool ParseToStringSubstituteComma(string stringToParse, out float result)
+        {
+            return ParseToStringSubstituteComma(stringToParse, NumberStyles.Any, CultureInfo.InvariantCulture, out result);
+        }
         #endregion
     }
 }

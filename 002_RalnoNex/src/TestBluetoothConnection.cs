@@ -104,18 +104,16 @@ namespace RalnoNex {
 
 				switch (messageType) {
 					//  Message to receive connection state
-					case MessageType.StateChange:
+					case MessageType.CONNECTION_STATE_CHANGE:
 						Log.Info(TAG, "MESSAGE_STATE_CHANGE: " + msg.Arg1);
 						var state = (ConnectionState) msg.Arg1;
                         
 						switch (state) {
-							case ConnectionState.Connected:
-							case ConnectionState.Connecting:
-							case ConnectionState.Connected815Handshake:
+							case ConnectionState.STATE_CONNECTING:
 								break;
 
 							// Go to next activity
-							case ConnectionState.Connected815Pass:
+							case ConnectionState.STATE_CONNECTED:
 								var StartConnHART = new Intent(_testConn, typeof(SetupHART));
 								_testConn.StartActivity(StartConnHART);
 								_testConn.Finish();
@@ -126,13 +124,12 @@ namespace RalnoNex {
 						}
 						break;
 
-					case MessageType.ErrorConnection:
-					case MessageType.ConnectionLost:
+					case MessageType.CONNECTION_PROBLEM:
 						Log.Info(TAG, "MESSAGE_CONNECTION_PROBLEM: " + msg.Arg1);
 						var errState = (ConnectionState) msg.Arg1;
-						// For both message types, only ConnectionError closes the activity; any
+						// Only STATE_CONNECTION_FAIL closes the activity; any
 						// other state in Arg1 is logged only.
-						if (errState == ConnectionState.ConnectionError) {
+						if (errState == ConnectionState.STATE_CONNECTION_FAIL) {
 							_testConn.mCommManager.Disconnect();
                             Toast.MakeText(_testConn,
                                 Resource.String.txtConnectionErrorTestBT,

@@ -139,7 +139,7 @@ namespace RalnoNex
             {
                 switch ((MessageType)msg.What)
                 {
-                    case MessageType.HartCommandResult:
+                    case MessageType.COMMAND_RECEIVED:
 
                         // The response arrives as JSON in the bundle; a missing key or malformed
                         // text throws here on the UI thread.
@@ -147,17 +147,16 @@ namespace RalnoNex
                         _testHart.CommandReceived(responseCommand);
                         break;
 
-                    case MessageType.HartCommunicationError:
+                    case MessageType.HART_COMMUNICATION_ERROR:
 
                         Log.Info(TAG, "HART_COMMUNICATION_ERROR");
-                        // Only Connection and Sending errors get their own message; every other
-                        // error type, including unlisted values, shows the generic one.
+                        // Only Sending errors get their own message; every other error type,
+                        // including unlisted values, shows the generic one.
                         string errorMessage = (HARTErrorType)msg.Arg1 switch
                         {
-                            HARTErrorType.Connection => _testHart.GetText(Resource.String.POPUP_TestHART_ConnectionError),
-                            HARTErrorType.Sending => _testHart.GetText(Resource.String.POPUP_TestHART_SendingError),
-                            HARTErrorType.NoMoreTries => _testHart.GetText(Resource.String.POPUP_TestHART_UnknownError),
-                            HARTErrorType.Response => _testHart.GetText(Resource.String.POPUP_TestHART_UnknownError),
+                            HARTErrorType.IO_EXCEPTION => _testHart.GetText(Resource.String.POPUP_TestHART_SendingError),
+                            HARTErrorType.NO_RESPONSE => _testHart.GetText(Resource.String.POPUP_TestHART_UnknownError),
+                            HARTErrorType.COMMUNICATION_STATUS_ERROR => _testHart.GetText(Resource.String.POPUP_TestHART_UnknownError),
                             _ => _testHart.GetText(Resource.String.POPUP_TestHART_UnknownError)
                         };
                         Toast.MakeText(_testHart, errorMessage, ToastLength.Long).Show();
@@ -167,12 +166,12 @@ namespace RalnoNex
 
                     // State and connection-problem messages are only logged here; this screen
                     // waits for a result or an error before leaving.
-                    case MessageType.MessageStateChange:
+                    case MessageType.CONNECTION_STATE_CHANGE:
 
                         Log.Info(TAG, "MESSAGE_STATE_CHANGE: " + msg.Arg1.ToString());
                         break;
 
-                    case MessageType.MessageConnectionProblem:
+                    case MessageType.CONNECTION_PROBLEM:
 
                         Log.Info(TAG, "MESSAGE_CONNECTION_PROBLEM: " + msg.Arg1.ToString());
                         break;

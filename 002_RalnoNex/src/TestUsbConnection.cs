@@ -82,7 +82,7 @@ namespace RalnoNex
 
             Log.Debug(TAG, "port =" + port);
 
-            // Success is not reported here but through MessageStateChange with ConnectedUsb on the
+            // Success is not reported here but through CONNECTION_STATE_CHANGE with STATE_CONNECTED on the
             // handler.
             mCommManager.Connect(port);
         }
@@ -111,15 +111,15 @@ namespace RalnoNex
             {
                 switch ((MessageType)msg.What)
                 {
-                    case MessageType.MessageStateChange:
+                    case MessageType.CONNECTION_STATE_CHANGE:
 
                         Log.Debug(TAG, "MESSAGE_STATE_CHANGE: " + msg.Arg1.ToString());
 
-                        // Only ConnectedUsb moves on to SetupHART; Connecting and None leave the
+                        // Only STATE_CONNECTED moves on to SetupHART; connecting and none leave the
                         // screen waiting.
                         switch ((ConnectionState)msg.Arg1)
                         {
-                            case ConnectionState.ConnectedUsb:
+                            case ConnectionState.STATE_CONNECTED:
 
                                 Intent intent = new Intent(_testConn, typeof(SetupHART));
                                 _testConn.StartActivity(intent);
@@ -128,20 +128,20 @@ namespace RalnoNex
                                 break;
 
                             //We do nothing for these
-                            case ConnectionState.Connecting:
-                            case ConnectionState.None:
+                            case ConnectionState.STATE_CONNECTING:
+                            case ConnectionState.STATE_NONE:
                                 break;
                         }
                         break;
 
 
-                    case MessageType.MessageConnectionProblem:
+                    case MessageType.CONNECTION_PROBLEM:
 
                         Log.Info(TAG, "MESSAGE_CONNECTION_PROBLEM: " + msg.Arg1.ToString());
 
                         switch ((ConnectionState)msg.Arg1)
                         {
-                            case ConnectionState.ProblemFailed:
+                            case ConnectionState.STATE_CONNECTION_FAIL:
 
                                 // A failed connection is torn down before the screen closes, so
                                 // the shared manager is not left half open.
@@ -152,7 +152,7 @@ namespace RalnoNex
                                 break;
 
                             //We do nothing for these
-                            case ConnectionState.ProblemLost:
+                            case ConnectionState.STATE_CONNECTION_LOST:
                             // A lost connection is ignored here, so the screen keeps waiting for
                             // another state message.
                             default:

@@ -168,7 +168,7 @@ namespace RalnoNex.Fragments
             // Displayers are added in index order, so child i is screen i for GetDisplayerAt.
             for (int i = 0; i < 3; i++)
             {
-                var displayer = new ScreenDisplayer(Context, index: i);
+                var displayer = new ScreenDisplayer(Context, i);
                 var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 mLylScreenDisplayer.AddView(displayer, layoutParams);
             }
@@ -176,7 +176,7 @@ namespace RalnoNex.Fragments
             mLylScreenEditor = Activity.FindViewById<LinearLayout>(Resource.Id.LylScreensEditor);
             for (int i = 0; i < 3; i++)
             {
-                var editor = new ScreenEditor(Context, index: i);
+                var editor = new ScreenEditor(Context, i);
                 var layoutParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
                 mLylScreenEditor.AddView(editor, layoutParams);
             }

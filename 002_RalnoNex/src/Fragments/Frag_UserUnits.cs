@@ -16,7 +16,6 @@ using Android.Widget;
 using SharpAndroidLogic;
 using SharpAndroidLogic.HARTDevices;
 using SharpAndroidLogic.InterpretedResponses;
-using SharpAndroidLogic.Exceptions;
 
 namespace RalnoNex.Fragments
 {
