@@ -33,5 +33,63 @@ namespace SharpAndroidLogic.HARTDevices
             CommManager = commManager;
             RespCodeInterpreter = responseCodeInterpreter;
         }
+
+        /// <summary>
+        /// Simple display mode write. A generic device has none, so nothing is sent.
+        /// </summary>
+        public virtual void WriteDisplayMode(byte displayMode, string source)
+        {
+        }
+
+        /// <summary>
+        /// Simple display mode read. A generic device has none, so nothing is sent.
+        /// </summary>
+        public virtual void ReadDisplayMode(string source)
+        {
+        }
+
+        /// <summary>
+        /// Only the response code check: a generic device has no display mode table.
+        /// </summary>
+        public virtual GenericResponse<string> InterpretDisplayModeResponse(DataField commandResponse)
+        {
+            var r = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
+            return r;
+        }
+
+        /// <summary>
+        /// Alarm setting write. A generic device has none, so nothing is sent.
+        /// </summary>
+        public virtual void WriteAlarmSetting(byte alarmCode, string source)
+        {
+        }
+
+        /// <summary>
+        /// Only the response code check: a generic device has no alarm setting layout.
+        /// </summary>
+        public virtual GenericResponse<string> InterpretAlarmSetting(DataField commandResponse)
+        {
+            var r = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
+            return r;
+        }
+
+        /// <summary>
+        /// Protect mode write. A generic device has none, so nothing is sent.
+        /// </summary>
+        public virtual void WriteProtectMode(byte protectCode, string source)
+        {
+        }
+
+        /// <summary>
+        /// Only the response code check: a generic device has no protect mode table.
+        /// </summary>
+        public virtual GenericResponse<string> InterpretProtectModeResponse(DataField commandResponse)
+        {
+            var r = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
+            return r;
+        }
     }
 }

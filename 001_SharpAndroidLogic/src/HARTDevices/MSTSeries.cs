@@ -36,7 +36,7 @@ namespace SharpAndroidLogic.HARTDevices
         /// Write Temperature Sensor Configuration
         /// Command 35, 186
         /// </summary>
-        public void WriteSensorSetup(byte sensorType, byte sensorWiring, float offset, string sourceRange, string sourceSensor)
+        public void WriteSensorSetup(byte sensorCode, byte wiringCode, float offset, string logTag, string responseTag)
         {
             // Command 35 payload: a units byte followed by the upper and then the lower range as
             // floats.
@@ -45,7 +45,7 @@ namespace SharpAndroidLogic.HARTDevices
             float upperRange;
             // Each sensor type fixes its range limits and the range units byte (0x20, 0x25 or
             // 0x24). Type 23 and any code above 27 fall to the default, so nothing is sent.
-            switch (sensorType)
+            switch (sensorCode)
             {
                 case 0:
                     lowerRange = 0;
@@ -189,22 +189,22 @@ namespace SharpAndroidLogic.HARTDevices
             Array.Copy(TypeConverter.FloatToBytes(lowerRange), 0, data, 5, 4);
             // The range write is sent before the sensor write, and both go out without waiting for
             // either reply, each tagged with its own source.
-            CommManager.SendAsync((byte)0x23, data, sourceRange);
+            CommManager.SendAsync((byte)0x23, data, logTag);
             var dataSensor = new byte[12];
-            dataSensor[0] = sensorType;
-            dataSensor[2] = sensorWiring;
+            dataSensor[0] = sensorCode;
+            dataSensor[2] = wiringCode;
             // Bytes 1 and 3 are fixed markers, and byte 2 carries the wiring; bytes 8..11 remain
             // zero.
             dataSensor[1] = 0xFF; //Minimum Sensor Value
             dataSensor[3] = 0xF0; //Maximum Sensor Value
             Array.Copy(TypeConverter.FloatToBytes(offset), 0, dataSensor, 4, 4);
-            CommManager.SendAsync((byte)186, dataSensor, sourceSensor);
+            CommManager.SendAsync((byte)186, dataSensor, responseTag);
         }
 
-        public void WriteSensorSetup(byte sensorType, float offset, string sourceRange, string sourceSensor)
+        public void WriteSensorSetup(byte sensorCode, float offset, string logTag, string responseTag)
         {
             // Wiring defaults to 0xF0 when none is given.
-            WriteSensorSetup(sensorType, 0xF0, offset, sourceRange, sourceSensor);
+            WriteSensorSetup(sensorCode, 0xF0, offset, logTag, responseTag);
         }
 
         /// <summary>
