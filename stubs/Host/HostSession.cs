@@ -27,12 +27,14 @@ namespace Host
         private const int QuietMs = 300;
         private const int SettleMs = 5000;
         private const int StartSettleMs = 15000;
+        private const int CommandTimeoutMs = 30000;
 
         private readonly StringBuilder output = new StringBuilder();
         private readonly CancellationTokenSource stop = new CancellationTokenSource();
         private readonly Thread uiThread;
         private readonly SimulatedInstrument instrument;
         private Application application;
+        private bool disposed;
 
         /// <summary>
         /// Loads the instrument table. With ownUiThread the session runs the UI queue on a thread
@@ -147,7 +149,8 @@ namespace Host
                 case "type":
                     {
                         var text = words.Length >= 3 ? RestAfter(command, 2) : "";
-                        touch = WithView<TextView>(words, 2, out error, v => Report(v.TouchType(text), words[1], "is disabled"), allowMore: true);
+                        // A project view holding a text field (NotifyingEditText) takes the typing in its field.
+                        touch = WithView<View>(words, 2, out error, v => Report((v as TextView ?? v.Walk().OfType<EditText>().FirstOrDefault())?.TouchType(text) ?? false, words[1], "is disabled or holds no text field"), allowMore: true);
                         break;
                     }
                 case "select":
@@ -210,7 +213,8 @@ namespace Host
         public string Screen()
         {
             string screen = null;
-            AppRuntime.RunOnUiThreadAndWait(() => screen = BuildScreen());
+            if (!AppRuntime.RunOnUiThreadAndWait(() => screen = BuildScreen(), CommandTimeoutMs))
+                return "== (the app's UI thread is busy)\n";
             return screen;
         }
 
@@ -234,8 +238,27 @@ namespace Host
             return AppRuntime.WaitIdle(QuietMs, maxMs);
         }
 
+        /// <summary>
+        /// Ends the run: the USB modem is unplugged (so the app's connection threads end) and every
+        /// activity is destroyed; then the UI queue stops.
+        /// </summary>
         public void Dispose()
         {
+            if (disposed)
+                return;
+            disposed = true;
+            try
+            {
+                AppRuntime.RunOnUiThreadAndWait(() =>
+                {
+                    instrument.Detach();
+                    AppRuntime.DestroyAll();
+                }, CommandTimeoutMs);
+            }
+            catch (Exception e)
+            {
+                AppRuntime.ReportException(e);
+            }
             stop.Cancel();
             uiThread?.Join(2000);
             if (AppRuntime.Output == (Action<string>)Write)
@@ -249,7 +272,7 @@ namespace Host
             int mark;
             lock (output)
                 mark = output.Length;
-            AppRuntime.RunOnUiThreadAndWait(() =>
+            var finished = AppRuntime.RunOnUiThreadAndWait(() =>
             {
                 try
                 {
@@ -259,10 +282,13 @@ namespace Host
                 {
                     AppRuntime.ReportException(e);
                 }
-            });
-            if (settleMs > 0)
+            }, CommandTimeoutMs);
+            if (!finished)
+                AppRuntime.Print("host: the app's UI thread did not finish the command within " + CommandTimeoutMs / 1000 + " s");
+            else if (settleMs > 0)
                 Settle(settleMs);
-            AppRuntime.RunOnUiThreadAndWait(() => AppRuntime.Print(BuildScreen().TrimEnd('\n')));
+            if (finished)
+                AppRuntime.RunOnUiThreadAndWait(() => AppRuntime.Print(BuildScreen().TrimEnd('\n')), CommandTimeoutMs);
             lock (output)
                 return output.ToString(mark, output.Length - mark);
         }

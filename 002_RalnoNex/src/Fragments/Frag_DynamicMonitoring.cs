@@ -545,7 +545,9 @@ namespace RalnoNex.Fragments
       Log.Debug(TAG, "++++++NEW TIMER:" + this.RefreshRate.ToString() + "SECONDS");
       // Due time 0 fires the first read at once; period -1 makes the timer one-shot, with
       // re-arming done in the callback.
-      _timer = new Timer(_readVariables, null, 0, -1);
+      // Started only once _timer is set: the callback re-arms it and may run at once.
+      _timer = new Timer(_readVariables, null, Timeout.Infinite, -1);
+      _timer.Change(0, -1);
     }
 
     private void ToggleMonitoringDeviceVar(object sender, EventArgs e)
@@ -583,7 +585,9 @@ namespace RalnoNex.Fragments
     {
       // The logged RefreshRate is not the interval this timer uses.
       Log.Debug(TAG, "++++++NEW DEVICE VAR TIMER:" + this.RefreshRate.ToString() + "SECONDS");
-      _timerDeviceVar = new Timer(_readDeviceVar, null, 0, -1);
+      // Started only once _timerDeviceVar is set: the callback re-arms it and may run at once.
+      _timerDeviceVar = new Timer(_readDeviceVar, null, Timeout.Infinite, -1);
+      _timerDeviceVar.Change(0, -1);
     }
 
     private void OnTabChanged(int currentPosition, int newPosition)

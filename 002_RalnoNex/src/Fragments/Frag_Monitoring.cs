@@ -288,7 +288,9 @@ namespace RalnoNex.Fragments
         private void SetupTimer()
         {
             Debug.Debug(TAG, "++++++NEW TIMER:" + _refreshRate.ToString() + "SECONDS");
-            _timer = new Timer(_readVariables, null, 0, -1);
+            // Started only once _timer is set: the callback re-arms _timer and may run at once.
+            _timer = new Timer(_readVariables, null, Timeout.Infinite, -1);
+            _timer.Change(0, -1);
         }
 
         /// <summary>

@@ -272,9 +272,9 @@ namespace RalnoNex.Fragments
                 // The adapter maps a spinner position to the byte code the device expects.
                 byte newType = _sensorTypeAdapter[mSpnSensorType.SelectedItemPosition];
 
-                // When the wiring spinner is not visible, the write overload without a wiring code
-                // is used.
-                if (mSpnSensorWiring.Visibility != ViewStates.Visible)
+                // When the wiring row is not visible, the write overload without a wiring code is
+                // used.
+                if (mLylModifySensorWiring.Visibility != ViewStates.Visible)
                 {
                     mMSTDevice?.WriteSensorSetup(
                         sensorCode: newType,

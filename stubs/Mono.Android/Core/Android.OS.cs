@@ -1,4 +1,5 @@
 // Stands in for Mono.Android's Android.OS: Handler/Looper/Message on the host's UI queue, Bundle, Build, SystemClock.
+// Fixed values: Build.VERSION.SdkInt = S (31), Build.Manufacturer = "Standin", Build.Model = "Standin Phone", Build.Serial = "unknown".
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -41,9 +42,7 @@ namespace Android.OS
         }
     }
 
-    // Fixed values of the stand-in device:
-    //   SdkInt = BuildVersionCodes.S (31), Manufacturer = "Standin", Model = "Standin Phone",
-    //   Serial = "unknown" (as Android 8 and later report it).
+    // Fixed values (see the top of the file); Serial is "unknown" as Android 8 and later report it.
     public class Build : Java.Lang.Object
     {
         public static string Manufacturer { get; } = "Standin";
@@ -83,6 +82,10 @@ namespace Android.OS
 
     public class Handler : Java.Lang.Object
     {
+        // The run (application) it was made in: one left from an earlier run in this process
+        // delivers nothing, as that run's app is gone.
+        private readonly Android.App.Application run = AppRuntime.Application;
+
         public Handler(Looper looper)
         {
         }
@@ -115,6 +118,8 @@ namespace Android.OS
         public bool SendMessage(Message msg)
         {
             msg.Target = this;
+            if (run != AppRuntime.Application)
+                return false;
             AppRuntime.Post(() => HandleMessage(msg));
             return true;
         }

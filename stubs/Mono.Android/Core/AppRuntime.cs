@@ -124,39 +124,46 @@ namespace Android.Runtime
                     }
                 }
             }
-            uiThread = null;
+            if (uiThread == Thread.CurrentThread)
+                uiThread = null;
         }
 
         // Runs the action on the UI thread and waits for it; its exception is rethrown here.
         internal static void RunOnUiThreadAndWait(Action action)
         {
+            RunOnUiThreadAndWait(action, Timeout.Infinite);
+        }
+
+        // As above, but gives up waiting after timeoutMs (false; the action still runs later).
+        internal static bool RunOnUiThreadAndWait(Action action, int timeoutMs)
+        {
             if (IsUiThread)
             {
                 action();
-                return;
+                return true;
             }
             Exception failure = null;
-            using (var done = new ManualResetEventSlim())
+            var done = new ManualResetEventSlim();
+            Post(() =>
             {
-                Post(() =>
+                try
                 {
-                    try
-                    {
-                        action();
-                    }
-                    catch (Exception e)
-                    {
-                        failure = e;
-                    }
-                    finally
-                    {
-                        done.Set();
-                    }
-                });
-                done.Wait();
-            }
+                    action();
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            if (!done.Wait(timeoutMs))
+                return false;
             if (failure != null)
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
+            return true;
         }
 
         // Waits until nothing ran or printed for quietMs and nothing is due within it, at most maxMs.
@@ -420,6 +427,13 @@ namespace Android.Runtime
                     Guard(below.PerformResume);
             }
             Destroy(activity);
+        }
+
+        // Destroys every activity, top first (the end of a host session).
+        internal static void DestroyAll()
+        {
+            foreach (var activity in BackStack.Reverse())
+                Destroy(activity);
         }
 
         private static void Destroy(Activity activity)

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Android.Content;
 using Android.OS;
 using Android.Runtime;

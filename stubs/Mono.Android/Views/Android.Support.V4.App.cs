@@ -304,6 +304,11 @@ namespace Android.Support.V4.App
             return fragment ?? manager.FindFragmentByTag(tag);
         }
 
+        internal override Android.Views.View PageView(object page)
+        {
+            return ((Fragment)page).RootView;
+        }
+
         internal override void DestroyPage(ViewPager pager, int position, object page)
         {
             ((FragmentManagerImpl)_fragmentManager).DestroyView((Fragment)page);

@@ -22,6 +22,8 @@ namespace Android.Support.V4.View
         internal abstract object InstantiatePage(ViewPager pager, int position);
 
         internal abstract void DestroyPage(ViewPager pager, int position, object page);
+
+        internal abstract Android.Views.View PageView(object page);
     }
 
     /// <summary>
@@ -57,6 +59,12 @@ namespace Android.Support.V4.View
         }
 
         internal int CurrentItem => _current;
+
+        /// <summary>
+        /// The view of the page shown (the pager's other children are the pages kept beside it).
+        /// </summary>
+        internal Android.Views.View CurrentPageView
+            => _adapter != null && _pages.TryGetValue(_current, out object page) ? _adapter.PageView(page) : null;
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
 
