@@ -186,6 +186,15 @@ namespace RalnoNex.Tests
         }
 
         [Fact]
+        public void Job30_TheMSTSendsNothingForLastValue()
+        {
+            using var host = At(AppDriver.MST, "ll_Options");
+            int from = Touch(host, "click btnModifyAlarmSetting", "select spnAlarmSetting 2", "click btnSendAlarmSetting");
+            host.Settle();
+            Assert.Empty(Sent(host, from));
+        }
+
+        [Fact]
         public void Job31_DisplayModeOfTheRP2000IsReadAndChanged()
         {
             using var host = At(AppDriver.RP2000, "ll_Options", "165 00 02");

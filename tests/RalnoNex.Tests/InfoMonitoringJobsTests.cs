@@ -232,11 +232,11 @@ namespace RalnoNex.Tests
         }
 
         [Theory]
-        [InlineData(null, "bar", null)]
+        [InlineData("", "bar", "")]
         [InlineData("44 02", "kPa", "toast: Error: Invalid selection - command cancelled")]
         public void Job20_PvUnitPickerWritesTheUnit(string line, string units, string toast)
         {
-            using var host = AppDriver.AtConfigureHart(line == null ? AppDriver.Table() : AppDriver.Table(AppDriver.Generic, line));
+            using var host = AppDriver.AtConfigureHart(line == "" ? AppDriver.Table() : AppDriver.Table(AppDriver.Generic, line));
             Assert.True(host.WaitFor(_ => host.Output.Contains("Source: CONFIG - VARIABLE CLASS - READ"), 5000));
             host.Execute("focus ll_Adjust_Curr");
             host.Execute("focus ll_Monitoring");
@@ -250,7 +250,7 @@ namespace RalnoNex.Tests
             host.Execute("click btnSelectPVUnit");
             Wait(host, s => Shows(s, "txtPVUnits", units) && !s.Contains("spnSelectPVUnit"));
             Assert.Equal("07", LastData(host, 44));
-            if (toast != null)
+            if (toast != "")
                 Assert.True(host.WaitFor(_ => host.Output.Contains("toast: Invalid selection\n" + toast), 5000), host.Output);
         }
 

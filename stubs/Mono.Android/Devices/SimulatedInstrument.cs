@@ -65,7 +65,9 @@ namespace Android.Runtime.Simulation
         /// </summary>
         public bool Attached
         {
-            get { lock (_lock) { return _attached; } }
+            // Read without _lock: UsbManager asks this under its own lock, while a reader holding
+            // _lock may be asking UsbManager (through stillWanted).
+            get { return Volatile.Read(ref _attached); }
         }
 
         /// <summary>

@@ -7,9 +7,7 @@ namespace Android.Views.InputMethods
     [Flags]
     public enum HideSoftInputFlags
     {
-        None = 0,
-        ImplicitOnly = 1,
-        NotAlways = 2
+        None = 0
     }
 
     public sealed class InputMethodManager : Java.Lang.Object

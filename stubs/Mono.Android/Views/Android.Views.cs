@@ -33,12 +33,7 @@ namespace Android.Views
     [Flags]
     public enum FocusSearchDirection
     {
-        Backward = 1,
-        Forward = 2,
-        Left = 17,
-        Up = 33,
-        Right = 66,
-        Down = 130
+        Forward = 2
     }
 
     public interface IViewParent
