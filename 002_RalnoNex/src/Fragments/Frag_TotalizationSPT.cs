@@ -559,7 +559,9 @@ namespace RalnoNex.Fragments
             // Due time 0 fires the first read at once; period Timeout.Infinite makes the timer
             // one-shot, and ReadTotalizedValue schedules each next read itself. The field is
             // replaced without disposing any earlier timer.
-            _timer = new Timer(_readTotalizedValue, null, 0, Timeout.Infinite);
+            // Started only once _timer is set: the callback re-arms _timer and may run at once.
+            _timer = new Timer(_readTotalizedValue, null, Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(0, Timeout.Infinite);
         }
 
         protected override void Dispose(bool disposing)
