@@ -14,14 +14,6 @@ namespace RalnoNex.Tests
     {
         const string Cancelled = " - command cancelled";
 
-        // ConfigureHART for the class, the page's tab focused as the user taps it.
-        static HostSession At(string zero, string tab, params string[] table)
-        {
-            var host = AppDriver.AtConfigureHart(AppDriver.Table(zero, table));
-            host.Execute("focus " + tab);
-            return host;
-        }
-
         // Touches in order; returns the frame count before them.
         static int Touch(HostSession host, params string[] commands)
         {
@@ -55,7 +47,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job23_RangeIsReadWithLimitsAndWrittenWithTheChosenUnit()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range");
             int from = Touch(host, "click BtnRefreshGenAdj");
             Shows(host, "TxtSupRange", "100.0000");
             Shows(host, "TxtLimitSupRange", "250.0000");
@@ -72,7 +64,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job23_AValueThatDoesNotParseShowsItsFieldErrorAndSendsNothing()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range");
             int from = Touch(host, "click BtnModifyGenAdj", "type TxtEditSupRange 200", "type TxtEditInfRange low", "click BtnSendGenAdj");
             Assert.Contains("lblRequired TextView \"Invalid lower range value\"", host.Screen());
             host.Settle();
@@ -82,7 +74,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job23_ADeviceCodeShowsItsMeaningAndBlanksTheRange()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range", "35 09");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range", "35 09");
             Touch(host, "click BtnRefreshGenAdj");
             Shows(host, "TxtSupRange", "100.0000");
             Touch(host, "click BtnModifyGenAdj", "type TxtEditSupRange 200", "type TxtEditInfRange 150", "click BtnSendGenAdj");
@@ -93,7 +85,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job24_DampingIsReadAndWritten()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range");
             int from = Touch(host, "click BtnRefreshDamping");
             Shows(host, "TxtDamping", "0.5000");
             Touch(host, "click BtnModifyDamping", "type TxtEditDamping 2,25", "click BtnSendDamping");
@@ -106,7 +98,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job25_ZeroAndSpanWithTheAppliedValue()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range", "36 09");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range", "36 09");
             int from = Touch(host, "click BtnZero");
             Updated(host, "LastUpdateRefAdj");
             Shows(host, "WarningsRefAdj", "");
@@ -118,7 +110,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job26_SetPVZero()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Range");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range");
             int from = Touch(host, "click BtnSetPVZero");
             Updated(host, "LastUpdateSetPVZero");
             Shows(host, "WarningsSetPVZero", "");
@@ -128,7 +120,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job27_LoopTestFixesReleasesAndReadsTheCurrent()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Curr");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Curr");
             int from = Touch(host, "type value 12", "click btnFixCurrent");
             Shows(host, "txtCurrent", "12.0000");
             Updated(host, "txtLastUpdateFixCurrent");
@@ -141,7 +133,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job28_TrimsTheLoopCurrentAndRejectsAValueThatDoesNotParse()
         {
-            using var host = At(AppDriver.Generic, "ll_Adjust_Curr", "45 09");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Curr", "45 09");
             int from = Touch(host, "type ndtTrimMax 20,5x", "click btnTrimMax");
             Assert.Contains("lblRequired TextView \"Invalid number\"", host.Screen());
             var output = host.Output.Length;
@@ -154,7 +146,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job29_TransferFunctionIsReadAndChanged()
         {
-            using var host = At(AppDriver.Generic, "ll_Options");
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Options");
             int from = Touch(host, "click btnRefreshTransferFunction");
             Shows(host, "txtTransferFunction", "Linear (y = ax + b)");
             Touch(host, "click btnModifyTransferFunction", "select spnTransferFunction 1", "click btnSendTransferFunction");
@@ -170,7 +162,7 @@ namespace RalnoNex.Tests
         [InlineData(AppDriver.MST, "147:", "187:00-03-01")]
         public void Job30_AlarmSettingIsReadAndWrittenWhereTheClassOffersIt(string zero, string read, string write)
         {
-            using var host = At(zero, "ll_Options", "147 00 00 00 00");
+            using var host = AppDriver.AtPage(zero, "ll_Options", "147 00 00 00 00");
             int from = Touch(host, "click btnRefreshAlarmSetting");
             Shows(host, "txtAlarmSetting", "High");
             Updated(host, "txtLastUpdateAlarmSetting");
@@ -188,7 +180,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job30_TheMSTSendsNothingForLastValue()
         {
-            using var host = At(AppDriver.MST, "ll_Options");
+            using var host = AppDriver.AtPage(AppDriver.MST, "ll_Options");
             int from = Touch(host, "click btnModifyAlarmSetting", "select spnAlarmSetting 2", "click btnSendAlarmSetting");
             host.Settle();
             Assert.Empty(Sent(host, from));
@@ -197,7 +189,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job31_DisplayModeOfTheRP2000IsReadAndChanged()
         {
-            using var host = At(AppDriver.RP2000, "ll_Options", "165 00 02");
+            using var host = AppDriver.AtPage(AppDriver.RP2000, "ll_Options", "165 00 02");
             int from = Touch(host, "click btnRefreshDisplayMode");
             Shows(host, "txtDisplayMode", "Current");
             Touch(host, "click btnModifyDisplayMode", "select spnDisplayMode 0", "click btnSendDisplayMode");
@@ -209,7 +201,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job32_TheThreeDisplayScreensOfAGen2AreReadAndWritten()
         {
-            using var host = At(AppDriver.RP2001Gen2, "ll_Display_SPT", "133 00 05 01 02 00 03 04 05");
+            using var host = AppDriver.AtPage(AppDriver.RP2001Gen2, "ll_Display_SPT", "133 00 05 01 02 00 03 04 05");
             int from = Touch(host, "click BtnRefreshSPTDisplayOps");
             Updated(host, "TxtDisplayOptsLastUpdate");
             var screens = host.Screen();
@@ -226,7 +218,7 @@ namespace RalnoNex.Tests
         [InlineData(AppDriver.RP2002or2003Gen2)]
         public void Job33_WriteProtect(string zero)
         {
-            using var host = At(zero, "ll_Options");
+            using var host = AppDriver.AtPage(zero, "ll_Options");
             int from = Touch(host, "select spnProtectMode 1", "click btnSendProtectMode");
             Updated(host, "txtLastUpdateProtectMode");
             Shows(host, "txtWarningsProtectMode", "");
@@ -236,7 +228,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job34_ResponsePreamblesOfAGen2()
         {
-            using var host = At(AppDriver.RP2002or2003Gen2, "ll_Options", "59 07");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Options", "59 07");
             Assert.Contains("lylDisplayMode LinearLayout gone", host.Screen());
             int from = Touch(host, "select spnNumPreambles 2", "click btnSendNumPreambles");
             Shows(host, "txtWarningsNumPreambles", "Error: Device in write-protect mode" + Cancelled);
@@ -250,7 +242,7 @@ namespace RalnoNex.Tests
         [InlineData("btnResetConfigChangeFlag", 38, "38 06", "")]
         public void Jobs35to37_ResetSelfTestAndConfigChangedFlag(string button, int command, string table, string warning)
         {
-            using var host = At(AppDriver.Generic, "ll_Options", table.Length > 0 ? new[] { table } : new string[0]);
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Options", table.Length > 0 ? new[] { table } : new string[0]);
             int from = Touch(host, "click " + button);
             Updated(host, "txtLastUpdateGeneralOptions");
             Shows(host, "txtWarningsGeneralOptions", warning);

@@ -63,6 +63,14 @@ namespace RalnoNex.Tests
             return host;
         }
 
+        /// <summary>ConfigureHART of the given class with the given table lines, on the tab's page.</summary>
+        public static HostSession AtPage(string commandZero, string tab, params string[] overrides)
+        {
+            var host = AtConfigureHart(Table(commandZero, overrides));
+            host.Execute("focus " + tab);
+            return host;
+        }
+
         /// <summary>The frames the instrument received, as hex, from the given one on.</summary>
         public static string[] Frames(HostSession host, int from = 0)
         {

@@ -11,14 +11,6 @@ namespace RalnoNex.Tests
     /// <summary>Jobs 38–49: the device-specific pages of ConfigureHART, and disconnecting.</summary>
     public class DevicePagesJobsTests
     {
-        // ConfigureHART of the given class with the given instrument lines, on the page of the tab.
-        static HostSession Open(string zero, string tab, params string[] table)
-        {
-            var host = AppDriver.AtConfigureHart(AppDriver.Table(zero, table));
-            host.Execute("focus " + tab);
-            return host;
-        }
-
         // Runs the touches, then waits for the instrument to have received count more frames.
         static string Do(HostSession host, int count, params string[] touches)
         {
@@ -54,7 +46,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job38_RP2000TrimsLowWith131AndHighWith130()
         {
-            using var host = Open(AppDriver.RP2000, "ll_Adjust_Pressure");
+            using var host = AppDriver.AtPage(AppDriver.RP2000, "ll_Adjust_Pressure");
             Assert.Equal("", Do(host, 0, "type ndtTrimInferior 1.5x", "click btnTrimInferior"));
             Assert.Contains("\"Invalid number\"", After(host.Screen(), "ndtTrimInferior", "lblRequired"));
 
@@ -70,7 +62,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job38_Gen2ReadsTrimPointsWith80AndTrimsWith82()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_Adjust_Pressure", "80 00 00 0C 3F C0 00 00 42 C8 00 00");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Adjust_Pressure", "80 00 00 0C 3F C0 00 00 42 C8 00 00");
             Assert.Equal("80 00", Do(host, 1, "click btnRefreshPressureTrimPoints"));
             var screen = host.Screen();
             Assert.Contains("\"1.500\"", After(screen, "ndtTrimInferior", "edtText"));
@@ -84,7 +76,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job39_MSTSensorSetupReadsWith146AndWritesRangeWith35Then186()
         {
-            using var host = Open(AppDriver.MST, "ll_Setup_MST_Sensor", "146 00 0C FF 01 F0 3F 00 00 00");
+            using var host = AppDriver.AtPage(AppDriver.MST, "ll_Setup_MST_Sensor", "146 00 0C FF 01 F0 3F 00 00 00");
             Assert.Equal("146", Do(host, 1, "click btnRefreshSensorType"));
             var screen = host.Screen();
             Assert.Contains("\"Pt 1000\"", AppDriver.Line(screen, "txtSensorType"));
@@ -111,7 +103,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job40_LinearizationModeAndPointsReadWith138AndWrittenWith139()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_Linearization_SPT", "138 00 01 03");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Linearization_SPT", "138 00 01 03");
             Assert.Equal("138", Do(host, 1, "click btnRefreshLinearizationOpts"));
             var screen = host.Screen();
             Assert.Contains("\"On\"", AppDriver.Line(screen, "txtLinearizationMode"));
@@ -128,7 +120,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job41_LinearizationPointsReadWith140AndOneWrite141PerFilledRow()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_Linearization_SPT", "140 00 02 40 00 00 00 41 A0 00 00");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Linearization_SPT", "140 00 02 40 00 00 00 41 A0 00 00");
             Assert.Equal("140", Do(host, 1, "click btnRefreshLinearizationPoints"));
             var screen = host.Screen();
             Assert.Contains("\"2.0000\"", After(screen, "lylPointDisplayer", "\"Point 3\"", "txtXPoint"));
@@ -153,7 +145,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job42_TransferTableSizeReadWith145AndWrittenWith146()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_Transfer_Table_SPT", "145 00 05");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Transfer_Table_SPT", "145 00 05");
             Assert.Equal("145", Do(host, 1, "click btn_refresh_table_options"));
             Assert.Contains("\"5\"", AppDriver.Line(host.Screen(), "txt_table_number_points"));
 
@@ -164,7 +156,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job43_TransferTablePointsReadWith147AndOneWrite148PerFilledRow()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_Transfer_Table_SPT", "147 00 14 42 C8 00 00 41 20 00 00");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_Transfer_Table_SPT", "147 00 14 42 C8 00 00 41 20 00 00");
             Assert.Equal("147", Do(host, 1, "click btn_refresh_table_points"));
             Assert.Contains("\"100.0000\"", After(host.Screen(), "lyl_point_displayer", "\"Point 21\"", "txtXPoint"));
 
@@ -180,7 +172,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job44_UserUnitsReadWith129AndWrittenWith130()
         {
-            using var host = Open(AppDriver.RP2002or2003Gen2, "ll_User_Units_SPT", "129 00 0C 42 C8 00 00 00 00 00 00");
+            using var host = AppDriver.AtPage(AppDriver.RP2002or2003Gen2, "ll_User_Units_SPT", "129 00 0C 42 C8 00 00 00 00 00 00");
             Assert.Equal("129", Do(host, 1, "click btn_refresh_user_units_opts"));
             var screen = host.Screen();
             Assert.Contains("\"100.0000\"", AppDriver.Line(screen, "txt_user_units_sup_value"));
@@ -200,7 +192,7 @@ namespace RalnoNex.Tests
             [Fact]
         public void Job45_TotalizedValueMonitorPollsCommand33ForVariable3WhileOnTheTab()
         {
-            using var host = Open(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "33 00 03 29 41 20 00 00");
+            using var host = AppDriver.AtPage(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "33 00 03 29 41 20 00 00");
             Assert.Equal("33 03", Do(host, 1, "click frag_totalizationSPT_toggleTotalizationMonitor_btn"));
             Assert.True(host.WaitFor(s => AppDriver.Line(s, "frag_totalizationSPT_totalizedValue_txt").Contains("\"10.000\"")
                 && AppDriver.Line(s, "frag_totalizationSPT_totalizedValueUnits_txt").Contains("\"L\""), 3000), host.Screen());
@@ -216,7 +208,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job46_TotalizationSwitchedOnWith144()
         {
-            using var host = Open(AppDriver.RP2001Gen2, "ll_Totalization_SPT");
+            using var host = AppDriver.AtPage(AppDriver.RP2001Gen2, "ll_Totalization_SPT");
             Assert.Equal("144 01", Do(host, 1, "select frag_totalizationSPT_totalizationMode_spn 1", "click frag_totalizationSPT_sendTotalizationMode_btn"));
             var screen = host.Screen();
             Assert.Contains("\"On\"", AppDriver.Line(screen, "frag_totalizationSPT_totalizationMode_txt"));
@@ -227,7 +219,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job47_TotalizerResetWith149ShowsTheDevicesRefusal()
         {
-            using var host = Open(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "149 10");
+            using var host = AppDriver.AtPage(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "149 10");
             Assert.Equal("149", Do(host, 1, "click frag_totalizationSPT_resetTotalization_btn"));
             Assert.Contains("\"Error: Turn totalization off first - command cancelled\"",
                 AppDriver.Line(host.Screen(), "frag_totalizationSPT_warningsTotalizationMode_txt"));
@@ -236,7 +228,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void Job48_TotalizationConfigurationReadWith142AndWrittenWith143()
         {
-            using var host = Open(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "142 00 01 29 41 20 00 00 3F 80 00 00 01 02");
+            using var host = AppDriver.AtPage(AppDriver.RP2001Gen2, "ll_Totalization_SPT", "142 00 01 29 41 20 00 00 3F 80 00 00 01 02");
             Assert.Equal("142", Do(host, 1, "click frag_totalizationSPT_refreshTotalizationOpts_btn"));
             var screen = host.Screen();
             Assert.Contains("\"10.0000\"", AppDriver.Line(screen, "frag_totalizationSPT_maxFlow_txt"));
