@@ -84,6 +84,11 @@ namespace SharpAndroidLogic
                 _connectThread.Cancel();
                 _connectThread = null;
             }
+            if (_connectedThread != null)
+            {
+                _connectedThread.Cancel();
+                _connectedThread = null;
+            }
             OnSetState(ConnectionState.STATE_NONE);
         }
 
@@ -200,14 +205,12 @@ namespace SharpAndroidLogic
                 BluetoothSocket tmp = null;
                 try
                 {
-                    // If this fails, mmSocket stays null and the failure is reported on the
-                    // caller's thread.
+                    // If this fails, mmSocket stays null and Run reports the failure.
                     tmp = device.CreateInsecureRfcommSocketToServiceRecord(UUID_SPPBLUETOOTH);
                 }
                 catch (Java.IO.IOException e)
                 {
                     Log.Error(TAG, "Create() ConnectThread failed: " + e);
-                    _service.OnConnectionFailed();
                 }
                 mmSocket = tmp;
             }
@@ -228,29 +231,37 @@ namespace SharpAndroidLogic
                 try
                 {
                     // This blocks until the link is up or fails. Cancel closing the socket from
-                    // another thread makes it throw.
+                    // another thread makes it throw, and so does a socket the constructor could
+                    // not create.
                     mmSocket.Connect();
                 }
-                catch (Java.IO.IOException e)
+                catch (Exception e)
                 {
                     Log.Error(TAG, "Unable to Connect() to socket on ConnectThread: " + e);
-                    _service.OnConnectionFailed();
-                    try { mmSocket.Close(); }
+                    try { mmSocket?.Close(); }
                     catch (Java.IO.IOException e2) { Log.Error(TAG, "Unable to close() socket on ConnectThread: " + e2); }
-                    // Clear resets the state to NONE and cancels any attempt still registered.
-                    _service.Clear();
+                    // An attempt that Connect or Clear has replaced or cancelled reports nothing.
+                    // Otherwise Clear resets the state to NONE.
+                    lock (_service)
+                    {
+                        if (_service._connectThread == this)
+                        {
+                            _service.OnConnectionFailed();
+                            _service.Clear();
+                        }
+                    }
                     return;
                 }
 
                 // The field is cleared first so Connected does not cancel this thread and close
-                // the socket it just opened.
-                lock (this) { _service._connectThread = null; }
+                // the socket it just opened; a newer attempt stays in it.
+                lock (_service) { if (_service._connectThread == this) _service._connectThread = null; }
                 _service.Connected(mmSocket, mmDevice);
             }
 
             public void Cancel()
             {
-                try { mmSocket.Close(); }
+                try { mmSocket?.Close(); }
                 catch (Java.IO.IOException e) { Log.Error(TAG, "Close() of connect socket failed on ConnectThread: " + e); }
             }
         }
@@ -313,9 +324,13 @@ namespace SharpAndroidLogic
                     catch (Java.IO.IOException e)
                     {
                         Log.Error(TAG, "Disconnected from ConnectedThread: " + e);
-                        // Closing the socket through Cancel also lands here, so a deliberate
-                        // disconnect raises ConnectionLost too.
-                        _service.OnConnectionLost();
+                        // Closing the socket through Cancel also lands here; a session that
+                        // Connect, Connected or Clear has already closed reports nothing.
+                        lock (_service)
+                        {
+                            if (_service._connectedThread == this)
+                                _service.OnConnectionLost();
+                        }
                         break;
                     }
                 }

@@ -42,7 +42,7 @@ namespace SharpAndroidLogic
             { 13, "torr" },
             { 14, "atm" },
             { 145, "inH2O (60°F)" },
-            { 170, "cmH2O (60°F)" },
+            { 170, "cmH2O (4°C)" },
             { 171, "mH2O (4°C)" },
             { 172, "cmHg (0°C)" },
             { 173, "psf" },
@@ -422,7 +422,7 @@ namespace SharpAndroidLogic
             { 12, "kPa" },
             { 13, "torr" },
             { 14, "atm" },
-            { 238, "mH2O (68°F)" },
+            { 238, "inH2O (4°C)" },
             { 237, "MPa" },
         };
 

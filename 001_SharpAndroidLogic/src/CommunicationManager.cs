@@ -191,7 +191,9 @@ namespace SharpAndroidLogic
             // first, then the full response.
             _parser.ByteCountReceived += ByteCountReceived;
             _parser.CommandComplete += CommandComplete;
-            _commandQueue = new Queue();
+            // Enqueue, Dequeue and Count are synchronized on the inner queue, so the UI thread can
+            // queue while a send holds the lock on _commandQueue.
+            _commandQueue = Queue.Synchronized(new Queue());
             _communicationService?.Clear();
 
             PreambleLength = 10;
@@ -391,16 +393,16 @@ namespace SharpAndroidLogic
                 SendZeroCommand();
             }
 
+            if (command == 0)
+            {
+                return SendZeroCommand();
+            }
             // The retry budget is reset here because the preceding command 0 reset and may have
             // used up the shared counter.
             _numberOfRetries = MaxNumberOfRetries;
             // Address is read only after the command 0 above has completed, so a long address it
             // obtained goes into this frame.
             _commandQueue.Enqueue(new Command(PreambleLength, Address, command, new byte[] { }, data));
-            if (command == 0)
-            {
-                return SendZeroCommand();
-            }
             return ExecuteCommand();
         }
 
@@ -511,9 +513,11 @@ namespace SharpAndroidLogic
                 return;
             }
 
-            var commandToSend = new Command(PreambleLength, Address, command, new byte[] { }, data, source);
-            // Zero makes SendCommandSynchronous fall back to TimeoutByteCount.
-            commandToSend.TimeoutInMillis = 0;
+            // Built without an address, so it takes the address current at send time, after the
+            // command 0 queued ahead of it has run.
+            var commandToSend = new Command(PreambleLength, null, command, new byte[] { }, data, source);
+            // Ten or less makes SendCommandSynchronous fall back to TimeoutByteCount.
+            commandToSend.TimeoutInMillis = timeoutInMillis;
             ExecuteCommandAsync(commandToSend, MaxNumberOfRetries);
         }
 
@@ -542,8 +546,8 @@ namespace SharpAndroidLogic
         /// <param name="maxNumberOfRetries">The maximum number of retries</param>
         private void ExecuteCommandAsync(Command command, int maxNumberOfRetries)
         {
-            // The command is always queued. The retry budget is reset only when the worker is
-            // started here; a busy worker picks the command up when its current run completes.
+            // The command is always queued; a busy worker picks it up when its current run
+            // completes, and the worker resets the retry budget for each command it sends.
             _commandQueue.Enqueue(command);
             if (!_worker.IsBusy)
             {
@@ -669,10 +673,15 @@ namespace SharpAndroidLogic
         private void SendCommandAsync(object sender, DoWorkEventArgs e)
         {
             // The guard covers Stop emptying the queue between the worker starting and this
-            // handler running.
-            if (_commandQueue.Count > 0)
+            // handler running. The lock keeps synchronous sends, which share the wait handles
+            // and the retry counter, out while this command runs with a full retry budget.
+            lock (_commandQueue)
             {
-                SendCommandSynchronous((Command)_commandQueue.Dequeue());
+                if (_commandQueue.Count > 0)
+                {
+                    _numberOfRetries = MaxNumberOfRetries;
+                    SendCommandSynchronous((Command)_commandQueue.Dequeue());
+                }
             }
         }
 
@@ -800,7 +809,7 @@ namespace SharpAndroidLogic
 
             // A negative remaining time, when the write took longer than the estimate, is not
             // slept on. Thread.Sleep rejects negative spans other than -1 ms.
-            if (waitTime.Milliseconds > 0)
+            if (waitTime.TotalMilliseconds > 0)
             {
                 Thread.Sleep(waitTime);
             }
@@ -851,10 +860,9 @@ namespace SharpAndroidLogic
                 }
                 catch (Exception exception)
                 {
-                    // Returning here suppresses CommandReceived, so a synchronous sender times out
-                    // waiting for the checksum and retries.
+                    // A reply too short to hold the address, such as an error reply, keeps the
+                    // previous address and is still passed on to the sender.
                     Log.Error(TAG, "Error in setting device address: " + exception);
-                    return;
                 }
             }
 

@@ -75,8 +75,8 @@ namespace SharpAndroidLogic
             {
                 byte[] bytes = BitConverter.GetBytes(((processedBytes[pos] & 0x3F) << 18) + ((processedBytes[pos + 1] & 0x3F) << 12) + ((processedBytes[pos + 2] & 0x3F) << 6) + (processedBytes[pos + 3] & 0x3F));
 
-                // After reversal, byte 0 is the top byte, which is always zero for a 24-bit value,
-                // so it is skipped.
+                // After reversal on a little-endian host, and as is on a big-endian one, byte 0 is
+                // the top byte, which is always zero for a 24-bit value, so it is skipped.
                 if (BitConverter.IsLittleEndian)
                 {
                     Array.Reverse(bytes);
@@ -88,7 +88,7 @@ namespace SharpAndroidLogic
                 }
                 else
                 {
-                    for (int j = 0; j < 3; j++)
+                    for (int j = 1; j < 4; j++)
                     {
                         result.Add(bytes[j]);
                     }

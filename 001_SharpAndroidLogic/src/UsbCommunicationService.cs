@@ -120,8 +120,8 @@ namespace SharpAndroidLogic
             _connectThread = new ConnectThread(serial, this);
             _connectThread.Start();
 
-            // The state is set after the thread starts, so a fast failure from ConnectThread can
-            // be overwritten with CONNECTING.
+            // The state is set after the thread starts, but under this lock, so ConnectThread's
+            // failure report comes after it.
             OnSetState(ConnectionState.STATE_CONNECTING);
         }
 
@@ -296,8 +296,7 @@ namespace SharpAndroidLogic
                 _serialPort = serialPort;
                 _communicationService = usbCommunicationService;
 
-                // A failed open is reported here, but _connection stays null and Run still goes
-                // ahead.
+                // A failed open leaves _connection null, and Run reports the failure.
                 try
                 {
                     var usbManager = _communicationService.SerialUsbManager;
@@ -310,7 +309,6 @@ namespace SharpAndroidLogic
                 catch (IOException e)
                 {
                     Log.Error(TAG, "Create() ConnectThread failed: " + e);
-                    _communicationService.OnConnectionFailed();
                 }
             }
 
@@ -331,13 +329,9 @@ namespace SharpAndroidLogic
                     _serialPort.SetParameters(_communicationService.BaudRate, _communicationService.DataBits, _communicationService.StopBits, _communicationService.Parity);
                         _serialPort.SetDTR(true);
                 }
-                catch (IOException e)
+                catch (Exception e)
                 {
                     Log.Error(TAG, "Unable to Connect() to serial port on ConnectThread: " + e);
-
-                    // Failure is reported before Clear; Clear then sets NONE again and cancels
-                    // this thread, closing the port a second time.
-                    _communicationService.OnConnectionFailed();
 
                     try
                     {
@@ -348,16 +342,27 @@ namespace SharpAndroidLogic
                         Log.Error(TAG, "Unable to close() port on ConnectThread: " + e2);
                     }
 
-                    _communicationService.Clear();
+                    // An attempt that Connect or Clear has replaced or cancelled reports nothing.
+                    // Otherwise failure is reported before Clear; Clear then sets NONE again and
+                    // cancels this thread, closing the port a second time.
+                    lock (_communicationService)
+                    {
+                        if (_communicationService._connectThread == this)
+                        {
+                            _communicationService.OnConnectionFailed();
+                            _communicationService.Clear();
+                        }
+                    }
 
                     return;
                 }
 
-                // The lock is on this thread object rather than the service, so it does not
-                // exclude Connect or Clear.
-                lock (this)
+                // Locked on the service, so Connect and Clear are excluded, and a newer attempt
+                // stays in the field.
+                lock (_communicationService)
                 {
-                    _communicationService._connectThread = null;
+                    if (_communicationService._connectThread == this)
+                        _communicationService._connectThread = null;
                 }
 
                 _communicationService.Connected(_serialPort);
@@ -422,7 +427,13 @@ namespace SharpAndroidLogic
                     catch (Exception e)
                     {
                         Log.Error(TAG, "Disconnected from ConnectedThread: " + e);
-                        _communicationService.OnConnectionLost();
+                        // A port that Connect, Connected or Clear has already closed reports
+                        // nothing.
+                        lock (_communicationService)
+                        {
+                            if (_communicationService._connectedThread == this)
+                                _communicationService.OnConnectionLost();
+                        }
                         break;
                     }
                 }

@@ -536,11 +536,10 @@ namespace RalnoNex
             mInputManager?.HideSoftInputFromWindow(CurrentFocus?.WindowToken, 0);
         }
 
-        protected override void OnPause()
+        protected override void OnStop()
         {
-            base.OnPause();
-            // Unregistered in OnPause but registered in OnStart, so this receiver pairing is not
-            // symmetric across the lifecycle.
+            base.OnStop();
+            // Registered in OnStart, so unregistered in OnStop.
             UnregisterBroadcastReceivers();
         }
 

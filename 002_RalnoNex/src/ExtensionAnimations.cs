@@ -20,8 +20,9 @@ namespace RalnoNex
 			// El child debe ser visible para medir
 			(viewToExpand as ViewGroup).GetChildAt(0).Visibility = ViewStates.Visible;
 
-			// Obtener la altura luego de medir el View
-			viewToExpand.Measure(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
+			// Obtener la altura luego de medir el View: the parent's width, and as tall as the content
+			viewToExpand.Measure(View.MeasureSpec.MakeMeasureSpec(((View)viewToExpand.Parent).Width, MeasureSpecMode.Exactly),
+			                     View.MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
 			// Measured while the first child is visible so the height includes the content; the
 			// child is hidden again during the animation.

@@ -19,6 +19,7 @@ namespace RalnoNex {
       private float _minValue;
       public event EventHandler ValueChanged;
       private Handler _handler;
+      private bool _clamping;
 
       public ValueType ValueType;
       public RepeatButton mBtnMinus;
@@ -108,13 +109,16 @@ namespace RalnoNex {
             mTxtWarning.Visibility = ViewStates.Invisible;
 
             // Out-of-range input is clamped by assigning Value, which rewrites the text and
-            // re-enters this handler with the clamped value.
-            if (newValue > MaxValue || newValue < MinValue) {
+            // re-enters this handler with the clamped value. That call keeps the limit, even where
+            // the rounded text falls outside it.
+            if (!_clamping && (newValue > MaxValue || newValue < MinValue)) {
+               _clamping = true;
                if (newValue > MaxValue)
                   Value = MaxValue;
                else
                   Value = MinValue;
-            } else
+               _clamping = false;
+            } else if (!_clamping)
                _value = newValue;
 
             ValueChanged?.Invoke(this, null);
@@ -125,10 +129,10 @@ namespace RalnoNex {
          // A decrement is skipped unless a full increment remains above the minimum; this side has
          // no rounding tolerance.
          if (Value < _minValue + _increment) return;
+         // Setting Value rewrites the text, whose handler raises ValueChanged.
          _handler.Post(new Action(
             () => {
                Value -= _increment;
-               ValueChanged?.Invoke(this, null);
             }
          ));
       }
@@ -139,7 +143,6 @@ namespace RalnoNex {
          if (Value + _increment > _maxValue + MINIMUM_INCREMENT) return;
          _handler.Post(new Action(() => {
             Value += _increment;
-            ValueChanged?.Invoke(this, null);
          }));
       }
    }

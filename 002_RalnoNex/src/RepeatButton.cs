@@ -11,10 +11,10 @@ namespace RalnoNex
     {
         #region Fields
         /// <summary>
-        /// Both intervals are in milliseconds and start at 0 until assigned.
+        /// Both intervals are in milliseconds and start at the default listener's until assigned.
         /// </summary>
-        private int _normalInterval;
-        private int _initialInterval;
+        private int _normalInterval = 100;
+        private int _initialInterval = 600;
         #endregion
 
 
@@ -29,7 +29,7 @@ namespace RalnoNex
             {
                 _normalInterval = value;
                 // Each assignment replaces the touch listener. If only one property has been set,
-                // the other value is still 0.
+                // the other keeps its default.
                 SetOnTouchListener(new RepeatTouchListener(_initialInterval, value));
             }
         }
@@ -138,12 +138,13 @@ namespace RalnoNex
 
 
             /// <summary>
-            /// Runs on a System.Timers thread, not the UI thread. After the first tick the interval
-            /// shortens to the normal repeat rate.
+            /// Runs on a System.Timers thread, not the UI thread, so the click is posted to the UI
+            /// thread. After the first tick the interval shortens to the normal repeat rate.
             /// </summary>
             private void HandleTimerElapsed(object sender, ElapsedEventArgs e)
             {
-                _view.CallOnClick();
+                var view = _view;
+                view.Post(() => view.CallOnClick());
                 _timer.Interval = _normalInterval;
             }
 

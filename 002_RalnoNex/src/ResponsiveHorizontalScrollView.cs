@@ -73,8 +73,8 @@ namespace RalnoNex
                     }
                 }
 
-                // No visible tab was found, so there is nothing to centre on.
-                if (visTabCtr == -1)
+                // Fewer visible tabs than the position, so there is nothing to centre on.
+                if (visTabCtr != position)
                     return;
 
                 int right = child.Right;

@@ -56,8 +56,7 @@ namespace RalnoNex
 
         #region Events
         /// <summary>
-        /// Static event: each OnCreate adds a handler and nothing here removes it, so an instance
-        /// created later adds another one.
+        /// Static event: each OnCreate adds a handler and OnDestroy removes it.
         /// </summary>
         static event Action? DiscoveryFinished;
         #endregion //Events
@@ -185,15 +184,22 @@ namespace RalnoNex
         {
             base.OnStart();
 
-            // Requisita que o BT seja habilitado
-            RequestBluetoothEnable();
-
             // Específicas para Android 6.0 e superiores, onde é necessário solicitar
             // as permissões em tempo de execução
             if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.M) 
             {
                 RequestPermissions();
             }
+
+            // From Android 12 on, the enable request and the paired list need the connect
+            // permission; while it is being asked for, OnRequestPermissionsResult does both.
+            if (!HasConnectPermission())
+            {
+                return;
+            }
+
+            // Requisita que o BT seja habilitado
+            RequestBluetoothEnable();
 
             // The paired list is loaded even while the enable request is still open; after a
             // successful enable it is loaded again.
@@ -239,9 +245,26 @@ namespace RalnoNex
 
             if (missingPermissions.Count > 0)
             {
-                // Request code 3 is used here, but no result handler for it is shown; DoDiscovery
-                // checks the permissions again before each scan.
+                // OnRequestPermissionsResult takes request code 3; DoDiscovery checks the
+                // permissions again before each scan.
                 ActivityCompat.RequestPermissions(this, missingPermissions.ToArray(), 3); 
+            }
+        }
+
+        private bool HasConnectPermission()
+        {
+            return Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.S
+                || ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.BluetoothConnect) == Permission.Granted;
+        }
+
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            // The steps OnStart left for the connect permission run once it is granted.
+            if (requestCode == 3 && HasConnectPermission())
+            {
+                RequestBluetoothEnable();
+                StartSetup();
             }
         }
 
@@ -293,6 +316,7 @@ namespace RalnoNex
 
             // Finaliza os observadores
             UnregisterReceiver(_receiver);
+            DiscoveryFinished -= OnDiscoveryFinished;
         }
 
         //Retorno da janelinha de solicitar habilitação do BT

@@ -24,6 +24,7 @@ namespace RalnoNex {
 		 Label            = "SetupHART",
 		 Theme            = "@style/GeneralActionBar",
 		 ConfigurationChanges = Android.Content.PM.ConfigChanges.Locale
+						  | Android.Content.PM.ConfigChanges.Orientation
 						  | Android.Content.PM.ConfigChanges.ScreenSize
 						  | Android.Content.PM.ConfigChanges.Keyboard
 						  | Android.Content.PM.ConfigChanges.KeyboardHidden)]
@@ -125,8 +126,8 @@ namespace RalnoNex {
 		protected override void OnStart() {
 			base.OnStart();
 
-			// Receivers are registered in OnStart and unregistered in OnPause, so a detach
-			// broadcast is only handled while the activity is in the foreground.
+			// Receivers are registered in OnStart and unregistered in OnStop, so a detach
+			// broadcast is only handled while the activity is visible.
 			RegisterBroadcastReceivers();
 
 			// Set message handler
@@ -343,23 +344,25 @@ namespace RalnoNex {
 			// here.
 			if (data.Command == 0) {
 				// Parsing errors from a tag that is not numeric, or a reply with too few data
-				// bytes, are swallowed so that one bad reply does not interrupt the scan.
+				// bytes, are swallowed so that one bad reply does not interrupt the scan; the
+				// reply for the last address still finishes it.
+				var addr = -1;
 				try {
 
 					// Always update the query progress and data at list
 					mTxtQueryProgress.Text = QueryCount++ + " " +
 											 GetString(Resource.String.txtOf) +
 											 " " + _maxAddressIndex;
-					var addr = int.Parse(data.Tag);
+					addr = int.Parse(data.Tag);
 					// Data[1] of the command 0 reply is what the adapter stores for this address.
 					_shortAddressArrayAdapter.Update(addr, data.Data[1]);
-
-					// This is due to a bug in Android that, randomly, 
-					// doesn't show the last being updated
-					if (addr == _maxAddressIndex) {
-						await QueryFinished();
-					}
 				} catch {
+				}
+
+				// This is due to a bug in Android that, randomly, 
+				// doesn't show the last being updated
+				if (addr == _maxAddressIndex) {
+					await QueryFinished();
 				}
 			}
 		}
@@ -437,9 +440,9 @@ namespace RalnoNex {
 		}
         #endregion
 
-        #region On pause
-        protected override void OnPause() {
-			base.OnPause();
+        #region On stop
+        protected override void OnStop() {
+			base.OnStop();
 			// Unregister receivers
 			UnregisterBroadcastReceivers();
 		}

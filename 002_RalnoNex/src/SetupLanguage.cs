@@ -38,9 +38,8 @@ namespace RalnoNex {
 			mBtnSelectEnglishUS    = FindViewById<ImageButton>(Resource.Id.btnSelectEnglishUS);
 
 			mBtnSelectPortugueseBR.Click += (sender, e) => SetLanguage("pt", "BR");
-			// The country code here is "USA", while the other language uses the two-letter code
-			// "BR". LocaleSetter receives both values exactly as written.
-			mBtnSelectEnglishUS.Click    += (sender, e) => SetLanguage("en", "USA");
+			// Both use two-letter country codes, which LocaleSetter receives exactly as written.
+			mBtnSelectEnglishUS.Click    += (sender, e) => SetLanguage("en", "US");
 		}
         #endregion
 

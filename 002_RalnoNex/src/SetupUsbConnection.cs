@@ -84,11 +84,12 @@ namespace RalnoNex
     // Fill in the list of available USB Devices
     private async Task PopulateUsbDeviceListAsync() {
       Log.Debug(TAG, "Searching for USB devices");
-      // The adapter is emptied before the prober runs; a rescan always rebuilds the whole list
-      // rather than merging.
-      _usbPortsAdapter.Clear();
       SetUIOnSearchState();
       var allDrivers = await FindAllDriversAsync(_usbSerialManager);
+      // The adapter is emptied once the prober answers, with no await before the ports are added,
+      // so overlapping scans do not list a port twice; a rescan always rebuilds the whole list
+      // rather than merging.
+      _usbPortsAdapter.Clear();
 
       // One driver can expose several ports, and each port becomes its own list row.
       foreach (IUsbSerialDriver driver in allDrivers) {
@@ -193,11 +194,11 @@ namespace RalnoNex
     }
 
     /// <summary>
-    /// Receivers registered in OnStart are removed in OnPause; the catch covers unregistering a
+    /// Receivers registered in OnStart are removed in OnStop; the catch covers unregistering a
     /// receiver that is not registered, which Android reports with an exception.
     /// </summary>
-    protected override void OnPause() {
-      base.OnPause();
+    protected override void OnStop() {
+      base.OnStop();
       try {
         UnregisterBroadcastReceivers();
       }

@@ -83,6 +83,14 @@ namespace RalnoNex.Tests
         }
 
         [Fact]
+        public void Job23_TheRPGen1UnitListNamesCode238AsTheCatalogueDoes()
+        {
+            using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range", "8 00 E0 41 FA FA");
+            Touch(host, "click BtnModifyGenAdj", "select SpnRangeUnits 14");
+            Shows(host, "SpnRangeUnits", "[14] inH2O (4°C)");
+        }
+
+        [Fact]
         public void Job24_DampingIsReadAndWritten()
         {
             using var host = AppDriver.AtPage(AppDriver.Generic, "ll_Adjust_Range");

@@ -71,6 +71,18 @@ namespace RalnoNex.Tests
         }
 
         [Fact]
+        public void Bluetooth_ASearchEndsOnlyOnTheScreenOpenNow()
+        {
+            using var host = new HostSession(AppDriver.Table());
+            host.StartActivity(typeof(SetupConnection));
+            host.Execute("click btn_select_bluetooth_connection");
+            host.Execute("back");
+            host.Execute("click btn_select_bluetooth_connection");
+            var found = host.Execute("click btnDiscoverBT");
+            Assert.Equal(2, found.Split("SetupBluetoothConnection.OnDiscoveryFinished").Length);
+        }
+
+        [Fact]
         public void Bluetooth_FailedConnect_ShowsTheErrorToastAndReturns()
         {
             using var host = new HostSession(AppDriver.Table());
@@ -123,8 +135,8 @@ namespace RalnoNex.Tests
             using var host = AppDriver.AtSetupHart(AppDriver.Table());
             int from = host.ReceivedFrames.Count;
             Assert.Contains("\"Stop\"", AppDriver.Line(host.Execute("click btnQueryShortAddress"), "btnQueryShortAddress"));
-            // 63 addresses time out one after the other (about 0.7 s each).
-            Assert.True(host.WaitFor(s => AppDriver.Line(s, "btnQueryShortAddress").Contains("\"Search\""), 90000), host.Output);
+            // 63 addresses time out one after the other (three tries of about 0.7 s each).
+            Assert.True(host.WaitFor(s => AppDriver.Line(s, "btnQueryShortAddress").Contains("\"Search\""), 200000), host.Output);
 
             var frames = host.ReceivedFrames.Skip(from).ToArray();
             Assert.All(frames, f => Assert.Equal(0, AppDriver.CommandOf(f)));
@@ -146,6 +158,8 @@ namespace RalnoNex.Tests
             host.Execute("click btnQueryShortAddress");
             Assert.True(host.WaitFor(s => ButtonText(host).Contains("\"Search\""), 5000), host.Output);
 
+            // The command already on its way finishes its tries; nothing follows it.
+            Thread.Sleep(1500);
             int sent = host.ReceivedFrames.Count;
             Thread.Sleep(1000);
             Assert.Equal(sent, host.ReceivedFrames.Count);

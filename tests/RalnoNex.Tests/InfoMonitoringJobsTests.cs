@@ -54,7 +54,7 @@ namespace RalnoNex.Tests
 
         [Theory]
         [InlineData(AppDriver.Generic, "HART Communication Foundation", "5", "N/A", "N/A")]
-        [InlineData(AppDriver.RP2001Gen2, "Valnelia", "7", "4", "256")]
+        [InlineData(AppDriver.RP2001Gen2, "Valnelia", "7", "4", "1")]
         public void Job12_InfoShowsTheIdentityFromCommandZero(string zero, string maker, string revision, string maxVariables, string counter)
         {
             using var host = AppDriver.AtConfigureHart(AppDriver.Table(zero));

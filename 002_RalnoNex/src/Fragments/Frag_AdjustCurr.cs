@@ -216,8 +216,14 @@ namespace RalnoNex.Fragments
         }
 
         /// <summary>
-        /// Takes a position argument, so the system cannot recreate this fragment on its own; it
-        /// has to be created by code that supplies the position.
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_AdjustCurr()
+        {
+        }
+
+        /// <summary>
+        /// The position is this fragment's tab index, as passed in by the caller.
         /// </summary>
         public Frag_AdjustCurr(int position)
         {
@@ -234,6 +240,14 @@ namespace RalnoNex.Fragments
             mCommandInterpreter = ((ConfigureHART)Activity).mCommandInterpreter;
             ((ConfigureHART)Activity).AdjustCurrCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).AdjustCurrCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

@@ -139,6 +139,13 @@ namespace RalnoNex.Fragments
 
         #region Lifecycle
 
+        /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_AdjustPressure()
+        {
+        }
+
         public Frag_AdjustPressure(int position)
         {
             mPosition = position;
@@ -155,6 +162,14 @@ namespace RalnoNex.Fragments
             ((ConfigureHART)Activity).AdjustPressureCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
 
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).AdjustPressureCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

@@ -266,6 +266,13 @@ namespace RalnoNex.Fragments
 
 
         /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_AdjustRange()
+        {
+        }
+
+        /// <summary>
         /// The position is this fragment's tab index and is compared against TabChanged's new
         /// position to detect when this tab is shown.
         /// </summary>
@@ -284,6 +291,13 @@ namespace RalnoNex.Fragments
             mCommandInterpreter = ((ConfigureHART) Activity).mCommandInterpreter;
             ((ConfigureHART) Activity).AdjustRangeCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

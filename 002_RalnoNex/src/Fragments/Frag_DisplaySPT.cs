@@ -69,7 +69,14 @@ namespace RalnoNex.Fragments
         }
 
         /// <summary>
-        /// Android recreates fragments through a parameterless constructor, and none exists here.
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_DisplaySPT()
+        {
+        }
+
+        /// <summary>
+        /// The position is this fragment's tab index, as passed in by the caller.
         /// </summary>
         public Frag_DisplaySPT(int position)
         {
@@ -86,6 +93,14 @@ namespace RalnoNex.Fragments
             mCommandInterpreter = ((ConfigureHART)Activity).mCommandInterpreter;
             ((ConfigureHART)Activity).DisplaySPTCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).DisplaySPTCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

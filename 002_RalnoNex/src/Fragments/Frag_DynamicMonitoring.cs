@@ -255,6 +255,13 @@ namespace RalnoNex.Fragments
     }
     
     /// <summary>
+    /// For the platform, which recreates a fragment through a parameterless constructor.
+    /// </summary>
+    public Frag_DynamicMonitoring()
+    {
+    }
+
+    /// <summary>
     /// Position is the tab index compared in OnTabChanged.
     /// </summary>
     public Frag_DynamicMonitoring(int position)
@@ -299,8 +306,10 @@ namespace RalnoNex.Fragments
         mCommandInterpreter.ReadDynamicAndCurrent("DYNAMIC MONITORING - DYNAMIC VARS & CURRENT - READ");
         // One-shot timer (period -1) re-armed only after the read returns, so polls never overlap;
         // a slow reply stretches the interval rather than stacking requests. RefreshRate is read
-        // each cycle, so a new rate applies from the next poll.
-        _timer.Change(RefreshRate * 1000, -1);
+        // each cycle, so a new rate applies from the next poll. A stop during the read has
+        // disposed the timer, which ends the chain.
+        try { _timer.Change(RefreshRate * 1000, -1); }
+        catch (ObjectDisposedException) { }
       }
       else
       {
@@ -320,8 +329,10 @@ namespace RalnoNex.Fragments
         byte[] code = { _monitoredDeviceVariableCode };
         mCommandInterpreter.ReadDeviceVariables(code, "DYNAMIC MONITORING - DEVICE VAR - READ");
         // The device variable always polls every DEFAULT_REFRESH_RATE seconds (4 s); the user's
-        // RefreshRate does not apply here.
-        _timerDeviceVar.Change(DEFAULT_REFRESH_RATE * 1000, -1);
+        // RefreshRate does not apply here. A stop during the read has disposed the timer, which
+        // ends the chain.
+        try { _timerDeviceVar.Change(DEFAULT_REFRESH_RATE * 1000, -1); }
+        catch (ObjectDisposedException) { }
       }
       else
       {
@@ -536,7 +547,7 @@ namespace RalnoNex.Fragments
       mNbsRefreshRate?.EnableControls();
 
       // Disposing the timer cancels the next tick; a read already in progress still completes and
-      // may try to call Change on the disposed timer.
+      // finds the timer disposed.
       _timer?.Dispose();
     }
 
@@ -630,6 +641,9 @@ namespace RalnoNex.Fragments
 
     public override void OnDestroy()
     {
+      // The activity's events outlive this fragment, so its handlers come off them here.
+      ((ConfigureHART)Activity).DynamicMonitoringCommandReceived -= CommandReceived;
+      ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
       _timer?.Dispose();
       _timerDeviceVar?.Dispose();
       base.OnDestroy();

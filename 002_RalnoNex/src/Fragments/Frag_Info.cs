@@ -345,8 +345,14 @@ namespace RalnoNex.Fragments
         #endregion
 
         /// <summary>
-        /// Takes a constructor argument, so the platform cannot recreate this fragment by itself
-        /// from saved state.
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_Info()
+        {
+        }
+
+        /// <summary>
+        /// The position is this fragment's tab index, as passed in by the caller.
         /// </summary>
         public Frag_Info(int position)
         {
@@ -367,6 +373,13 @@ namespace RalnoNex.Fragments
             _commandZeroData = ((ConfigureHART)Activity).CommandZeroData;
             mCommandInterpreter = ((ConfigureHART)Activity).mCommandInterpreter;
             ((ConfigureHART)Activity).InfoCommandReceived += CommandReceived;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).InfoCommandReceived -= CommandReceived;
+            base.OnDestroy();
         }
 
         /// <summary>
@@ -862,9 +875,10 @@ namespace RalnoNex.Fragments
             }
 
             // Below revision 7 the manufacturer is a single byte at index 1; unknown codes fall
-            // back to a fixed name. This still reads _commandZeroData, so a null array throws here
-            // even after the fallback above.
-            if (HartRevision < 7)
+            // back to a fixed name. Without identification data it shows "?", as above.
+            if (_commandZeroData == null)
+                mTxtManufacturer.Text = "?";
+            else if (HartRevision < 7)
                 Manufacturer = CommonTables.ManufacturerIdentificationCodes.ContainsKey(_commandZeroData[1])
                                         ? CommonTables.ManufacturerIdentificationCodes[_commandZeroData[1]] : "Valnelia";
             else //Extended Manufacturer Identification Code two bytes, starting on _commandZeroData[17];
@@ -913,9 +927,9 @@ namespace RalnoNex.Fragments
             if (HartRevision >= 6)
             {
                 MaxVariables = _commandZeroData[13];
-                // BitConverter uses the platform byte order, so on a little-endian device bytes
-                // 0x01, 0x02 at indices 14–15 give 513.
-                ModifNum = BitConverter.ToUInt16(_commandZeroData, 14);
+                // Most significant byte first, as HART sends it: bytes 0x01, 0x02 at indices 14–15
+                // give 258.
+                ModifNum = TypeConverter.TwoBytesToInt(_commandZeroData, 14);
             }
             else
             {

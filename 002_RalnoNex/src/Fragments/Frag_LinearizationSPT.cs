@@ -166,6 +166,13 @@ namespace RalnoNex.Fragments
         #region Public Methods
 
         /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_LinearizationSPT()
+        {
+        }
+
+        /// <summary>
         /// The position is the tab index of this page, as passed in by the caller.
         /// </summary>
         public Frag_LinearizationSPT(int position) => mPosition = position;
@@ -186,6 +193,14 @@ namespace RalnoNex.Fragments
             ((ConfigureHART)Activity).LinearizationSPTCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
 
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).LinearizationSPTCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

@@ -147,6 +147,13 @@ namespace RalnoNex.Fragments
 
         #region Public Methods
 
+        /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_Monitoring()
+        {
+        }
+
         public Frag_Monitoring(int position) => mPosition = position;
         #endregion
 
@@ -352,8 +359,10 @@ namespace RalnoNex.Fragments
                 mCommandInterpreter.ReadPV("MONITORING - PV - READ");
                 mCommandInterpreter.ReadCurrent("MONITORING & ADJUST CURRENT - CURRENT - READ");
                 // Rescheduled only while monitoring. Otherwise the callback disposes the timer, so
-                // a callback that was already queued ends the chain.
-                _timer.Change(_refreshRate * 1000, -1);
+                // a callback that was already queued ends the chain, as does a stop that disposed
+                // the timer during the read.
+                try { _timer.Change(_refreshRate * 1000, -1); }
+                catch (ObjectDisposedException) { }
             }
             else
             {
@@ -445,6 +454,9 @@ namespace RalnoNex.Fragments
         /// </summary>
         public override void OnDestroy()
         {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).MonitoringCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
             _timer?.Dispose();
             base.OnDestroy();
         }

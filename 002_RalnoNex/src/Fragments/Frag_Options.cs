@@ -140,6 +140,13 @@ namespace RalnoNex.Fragments
         #endregion
 
         /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_Options()
+        {
+        }
+
+        /// <summary>
         /// The position is kept only in this field; nothing else in this class reads it.
         /// </summary>
         public Frag_Options(int position) : base()
@@ -162,6 +169,14 @@ namespace RalnoNex.Fragments
             mCommandInterpreter = (Activity as ConfigureHART).mCommandInterpreter;
             (Activity as ConfigureHART).OptionsCommandReceived += CommandReceived;
             (Activity as ConfigureHART).TabChanged += OnTabChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            (Activity as ConfigureHART).OptionsCommandReceived -= CommandReceived;
+            (Activity as ConfigureHART).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         private void OnTabChanged(int currentPosition, int newPosition)

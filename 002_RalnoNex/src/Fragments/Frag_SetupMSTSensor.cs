@@ -99,6 +99,13 @@ namespace RalnoNex.Fragments
         ByteStringAdapter _sensorTypeAdapter;
         ByteStringAdapter _sensorWiringAdapter;
 
+        /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_SetupMSTSensor()
+        {
+        }
+
         public Frag_SetupMSTSensor(int position)
         {
             mPosition = position;
@@ -118,6 +125,14 @@ namespace RalnoNex.Fragments
 
             ((ConfigureHART)Activity).SetupMSTSensorCommandReceived += CommandReceived;
             ((ConfigureHART)Activity).TabChanged += OnTabChanged;
+        }
+
+        public override void OnDestroy()
+        {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).SetupMSTSensorCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
+            base.OnDestroy();
         }
 
         void OnTabChanged(int currentPosition, int newPosition)

@@ -228,6 +228,13 @@ namespace RalnoNex.Fragments
         public ResizableTextView mTxtUnitsModifyMaxFlow;
         public ResizableTextView mTxtUnitsModifyFlowIncrement;
 
+        /// <summary>
+        /// For the platform, which recreates a fragment through a parameterless constructor.
+        /// </summary>
+        public Frag_TotalizationSPT()
+        {
+        }
+
         public Frag_TotalizationSPT(int position) { mPosition = position; }
         public override void OnCreate(Bundle savedInstanceState)
         {
@@ -516,9 +523,9 @@ namespace RalnoNex.Fragments
                 Log.Debug(TAG, "READ TOTALIZED VALUE");
                 mRP2001Gen2Device.ReadTotalizedValue("TOTALIZATION SPT - TOTALIZATION - READ");
                 // One-shot re-arm: due time 4000 ms, period Timeout.Infinite. If the timer was
-                // already disposed by StopMonitoring, Change raises ObjectDisposedException on
-                // this thread.
-                _timer.Change(_refreshRate * 1000, Timeout.Infinite);
+                // already disposed by StopMonitoring, the chain ends here.
+                try { _timer.Change(_refreshRate * 1000, Timeout.Infinite); }
+                catch (ObjectDisposedException) { }
             }
             else
             {
@@ -574,6 +581,9 @@ namespace RalnoNex.Fragments
 
         public override void OnDestroy()
         {
+            // The activity's events outlive this fragment, so its handlers come off them here.
+            ((ConfigureHART)Activity).TotalizationSPTCommandReceived -= CommandReceived;
+            ((ConfigureHART)Activity).TabChanged -= OnTabChanged;
             _timer?.Dispose();
             base.OnDestroy();
         }

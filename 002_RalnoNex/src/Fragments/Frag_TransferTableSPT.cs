@@ -127,6 +127,12 @@ namespace RalnoNex.Fragments
 		#region CONSTRUCTORS
 
 		/// <summary>
+		/// For the platform, which recreates a fragment through a parameterless constructor.
+		/// </summary>
+		public Frag_TransferTableSPT() {
+		}
+
+		/// <summary>
 		/// The position is stored for the host's tab handling; the fragment does not use it itself.
 		/// </summary>
 		public Frag_TransferTableSPT(int position) : base() {
@@ -148,6 +154,13 @@ namespace RalnoNex.Fragments
 
 			(this.Activity as ConfigureHART).TableSPTCommandReceived += CommandReceived;
 			(this.Activity as ConfigureHART).TabChanged += OnTabChanged;
+		}
+
+		public override void OnDestroy() {
+			// The activity's events outlive this fragment, so its handlers come off them here.
+			(this.Activity as ConfigureHART).TableSPTCommandReceived -= CommandReceived;
+			(this.Activity as ConfigureHART).TabChanged -= OnTabChanged;
+			base.OnDestroy();
 		}
 
 		private void OnTabChanged(int currentPosition, int newPosition) {
@@ -349,7 +362,7 @@ namespace RalnoNex.Fragments
 			x = 0;
 			y = 0;
 
-			if (!pointEditor.mNdtXPoint.Enabled || !pointEditor.mNdtXPoint.Enabled)
+			if (!pointEditor.mNdtXPoint.Enabled || !pointEditor.mNdtYPoint.Enabled)
 				return false;
 
 			if (StringParser.ParseToStringSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x)

@@ -125,6 +125,12 @@ namespace RalnoNex.Fragments
 		#endregion LAYOUTS
 		#region CONSTRUCTORS
 
+		/// <summary>
+		/// For the platform, which recreates a fragment through a parameterless constructor.
+		/// </summary>
+		public Frag_UserUnits() {
+		}
+
 		public Frag_UserUnits(int position) : base() {
 			this.mPosition = position;
 		}
@@ -140,6 +146,13 @@ namespace RalnoNex.Fragments
 
 			(this.Activity as ConfigureHART).UserUnitCommandReceived += CommandReceived;
 			(this.Activity as ConfigureHART).TabChanged += OnTabChanged;
+		}
+
+		public override void OnDestroy() {
+			// The activity's events outlive this fragment, so its handlers come off them here.
+			(this.Activity as ConfigureHART).UserUnitCommandReceived -= CommandReceived;
+			(this.Activity as ConfigureHART).TabChanged -= OnTabChanged;
+			base.OnDestroy();
 		}
 
 		private void OnTabChanged(int currentPosition, int newPosition) {

@@ -260,6 +260,14 @@ namespace Android.App
         {
         }
 
+        protected virtual void OnStop()
+        {
+        }
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults)
+        {
+        }
+
         public virtual void OverridePendingTransition(int enterAnim, int exitAnim)
         {
         }
@@ -321,6 +329,12 @@ namespace Android.App
         {
             State = LifeState.Paused;
             OnPause();
+        }
+
+        internal void PerformStop()
+        {
+            State = LifeState.Stopped;
+            OnStop();
         }
 
         internal void PerformDestroy()

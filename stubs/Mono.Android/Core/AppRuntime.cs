@@ -392,7 +392,7 @@ namespace Android.Runtime
             }
             else if (covered != null && covered.State != Activity.LifeState.Destroyed)
             {
-                covered.State = Activity.LifeState.Stopped;
+                Guard(covered.PerformStop);
                 if (covered.NoHistory)
                     Destroy(covered);
             }
@@ -440,6 +440,8 @@ namespace Android.Runtime
         {
             if (activity.State == Activity.LifeState.Resumed)
                 Guard(activity.PerformPause);
+            if (activity.State == Activity.LifeState.Paused)
+                Guard(activity.PerformStop);
             lock (backStack)
                 backStack.Remove(activity);
             if (activity.State != Activity.LifeState.Destroyed)

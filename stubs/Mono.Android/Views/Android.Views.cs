@@ -281,6 +281,13 @@ namespace Android.Views
         public MotionEventActions Action { get; }
     }
 
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 1 << 30,
+        AtMost = 2 << 30,
+    }
+
     [Flags]
     public enum MotionEventActions
     {
@@ -421,6 +428,13 @@ namespace Android.Views
 
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
+        /// <summary>Queues the action on the UI thread.</summary>
+        public bool Post(Action action)
+        {
+            AppRuntime.Post(action);
+            return true;
+        }
+
         /// <summary>
         /// Runs the click listener and the Click handlers, whether or not the view is clickable.
         /// </summary>
@@ -463,6 +477,14 @@ namespace Android.Views
         public static View Inflate(Context context, int resource, ViewGroup root)
         {
             return LayoutInflater.From(context).Inflate(resource, root);
+        }
+
+        public static class MeasureSpec
+        {
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode)
+            {
+                return (size & 0x3FFFFFFF) | (int)mode;
+            }
         }
 
         /// <summary>
