@@ -18,8 +18,6 @@ namespace RalnoNex.Tests
     /// </summary>
     public class CommunicationTests
     {
-        static byte[] Hex(string hex) => hex.Split(' ').Select(h => Convert.ToByte(h, 16)).ToArray();
-
         static readonly LongAddress Instrument = new LongAddress(0x1A, 0x05, new byte[] { 0x01, 0x23, 0x45 }, false);
 
         /// <summary>
@@ -87,7 +85,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void CommandZeroSentAndWaitedForLeavesNothingQueued()
         {
-            var modem = new ScriptedModem((command, sent) => command == 0 ? Hex(AppDriver.Generic) : new byte[] { 7 });
+            var modem = new ScriptedModem((command, sent) => command == 0 ? HartFramingTests.Hex(AppDriver.Generic) : new byte[] { 7 });
             var manager = Manager(modem);
             Assert.Equal(0, manager.Send(0).DataField.Command);
             Assert.Equal(1, manager.Send(1).DataField.Command);
@@ -97,7 +95,7 @@ namespace RalnoNex.Tests
         [Fact]
         public void AQueuedCommandGoesToTheLongAddressThatTheCommandZeroBeforeItFinds()
         {
-            var modem = new ScriptedModem((command, sent) => command == 0 ? Hex(AppDriver.Generic) : new byte[] { 7 });
+            var modem = new ScriptedModem((command, sent) => command == 0 ? HartFramingTests.Hex(AppDriver.Generic) : new byte[] { 7 });
             var manager = Manager(modem);
             // As after leaving an earlier link: the address is a short one again.
             manager.Disconnect();

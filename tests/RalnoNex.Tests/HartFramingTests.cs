@@ -12,7 +12,7 @@ namespace RalnoNex.Tests
     /// </summary>
     public class HartFramingTests
     {
-        static byte[] Hex(string hex) => hex.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(h => Convert.ToByte(h, 16)).ToArray();
+        internal static byte[] Hex(string hex) => hex.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(h => Convert.ToByte(h, 16)).ToArray();
 
         [Fact]
         public void RequestFramesCarryDelimiterAddressCountAndChecksum()
