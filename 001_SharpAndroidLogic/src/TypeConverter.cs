@@ -16,8 +16,7 @@ namespace SharpAndroidLogic
             // Reads the four bytes at startIndex in reverse order, so startIndex + 3 must be
             // inside the array. On a little-endian host {0x3F, 0x80, 0x00, 0x00} gives 1.0f.
             byte[] bytesToConvert = new byte[] { bytes[startIndex + 3], bytes[startIndex + 2], bytes[startIndex + 1], bytes[startIndex] };
-            float result = BitConverter.ToSingle(bytesToConvert, 0);
-            return result;
+            return BitConverter.ToSingle(bytesToConvert, 0);
         }
 
         public static byte[] FloatToBytes(float num)
@@ -33,8 +32,7 @@ namespace SharpAndroidLogic
         public static int TwoBytesToInt(byte[] data, int startIndex)
         {
             // Big-endian 16-bit value, range 0..65535. For example {0x01, 0x2C} gives 300.
-            int num1 = (data[startIndex] * 256 + data[startIndex + 1]);
-            return num1;
+            return data[startIndex] * 256 + data[startIndex + 1];
         }
 
         public static byte[] IntToTwoBytes(int input)
@@ -45,20 +43,19 @@ namespace SharpAndroidLogic
 
         public static uint BytesToUInt24(byte[] bytes, int startIndex)
         {
-            byte byte3 = bytes[startIndex];
-            byte byte1 = bytes[startIndex + 1];
-            byte byte2 = bytes[startIndex + 2];
+            byte highByte = bytes[startIndex];
+            byte middleByte = bytes[startIndex + 1];
+            byte lowByte = bytes[startIndex + 2];
 
             // Big-endian 24-bit value. For example {0x01, 0x02, 0x03} gives 0x010203 = 66051.
-            return ((uint)byte3 << 16) | ((uint)byte1 << 8) | (uint)byte2;
+            return ((uint)highByte << 16) | ((uint)middleByte << 8) | (uint)lowByte;
         }
 
         public static byte[] UInt24ToBytes(uint number)
         {
             byte[] intBytes = BitConverter.GetBytes(number);
             // Keeps the low three bytes, reversed, so anything above 0xFFFFFF loses its top byte.
-            byte[] result = new byte[] { intBytes[2], intBytes[1], intBytes[0] };
-            return result;
+            return new byte[] { intBytes[2], intBytes[1], intBytes[0] };
         }
 
         /// <summary>
@@ -119,13 +116,13 @@ namespace SharpAndroidLogic
                 {
                     // 6-bit codes 0–31 get 64 added ('@'..'_'), and codes 32–63 stay as they are
                     // (' '..'?'). For example 1 gives 'A'.
-                    if (((byte)unpackedThreeBytes[j] & 32) == 0)
+                    if ((unpackedThreeBytes[j] & 32) == 0)
                     {
-                        unpackedThreeBytes[j] = (byte)((byte)unpackedThreeBytes[j] | 64);
+                        unpackedThreeBytes[j] = (byte)(unpackedThreeBytes[j] | 64);
                     }
                     else
                     {
-                        unpackedThreeBytes[j] = (byte)((byte)unpackedThreeBytes[j] & 63);
+                        unpackedThreeBytes[j] = (byte)(unpackedThreeBytes[j] & 63);
                     }
                     processedBytes.Add(unpackedThreeBytes[j]);
                 }
