@@ -787,7 +787,7 @@ namespace SharpAndroidLogic
 					byte[] data = commandResponse.Data;
 					// For example 18 bytes give 3 measurements, with values at offsets 2, 8 and
 					// 14.
-					int responsesCount = (int)msgDataLen / 6;
+					int responsesCount = msgDataLen / 6;
 
 					for (int n = 0;n<responsesCount; n++)
 					{
@@ -1298,11 +1298,11 @@ namespace SharpAndroidLogic
 				try
 				{
 					var data = commandResponse.Data;
-					interpreteResponse.DeviceVariableCode =(byte)data[0];
+					interpreteResponse.DeviceVariableCode =data[0];
 					// The byte is cast straight to TrimPoints, so a value outside the enum is kept
 					// as an undefined member and does not throw.
 					interpreteResponse.TrimPoint = (TrimPoints)data[1];
-					interpreteResponse.PointUnitsCode = (byte)data[2];
+					interpreteResponse.PointUnitsCode = data[2];
 					interpreteResponse.PointUnits = CommonTables.EngineeringUnitsCodes.ContainsKey(data[2]) ? CommonTables.EngineeringUnitsCodes[data[2]] : "?";
 					interpreteResponse.PointValue = TypeConverter.BytesToFloat(data, 3);
 				}
