@@ -21,9 +21,9 @@ namespace SharpAndroidLogic.InterpretedResponses
         /// <summary>
         /// Here the units text comes from the given dictionary keyed by the units code.
         /// </summary>
-        public MeasurementResponse(float measure, byte measurementUnitCode, Dictionary<byte, string> dic)
+        public MeasurementResponse(float measure, byte measurementUnitCode, Dictionary<byte, string> unitsCodeDic)
         {
-            Measure = new Measurement(measure, measurementUnitCode, dic);
+            Measure = new Measurement(measure, measurementUnitCode, unitsCodeDic);
         }
     }
 }
