@@ -296,7 +296,7 @@ namespace SharpAndroidLogic
         {
             // The UI handler must use the same what codes: 1 state, 2 connection failed (arg1 3)
             // or lost (arg1 5), 4 response, 5 data sent, 6 error.
-            MessageHandler?.ObtainMessage(1, (int)state, -1).SendToTarget();
+            MessageHandler?.ObtainMessage((int)MessageType.CONNECTION_STATE_CHANGE, (int)state, -1).SendToTarget();
         }
 
         /// <summary>
@@ -304,7 +304,7 @@ namespace SharpAndroidLogic
         /// </summary>
         public void ConnectionFailed()
         {
-            MessageHandler?.ObtainMessage(2, 3, -1).SendToTarget();
+            MessageHandler?.ObtainMessage((int)MessageType.CONNECTION_PROBLEM, (int)ConnectionState.STATE_CONNECTION_FAIL, -1).SendToTarget();
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace SharpAndroidLogic
         /// </summary>
         public void ConnectionLost()
         {
-            MessageHandler?.ObtainMessage(2, 5, -1).SendToTarget();
+            MessageHandler?.ObtainMessage((int)MessageType.CONNECTION_PROBLEM, (int)ConnectionState.STATE_CONNECTION_LOST, -1).SendToTarget();
         }
 
         /// <summary>
@@ -329,7 +329,7 @@ namespace SharpAndroidLogic
             {
                 Bundle bundle = new Bundle();
                 bundle.PutString("error_source", source);
-                Message message = MessageHandler.ObtainMessage(6, (int)error, -1);
+                Message message = MessageHandler.ObtainMessage((int)MessageType.HART_COMMUNICATION_ERROR, (int)error, -1);
                 message.Data = bundle;
                 MessageHandler.SendMessage(message);
             }
@@ -349,7 +349,7 @@ namespace SharpAndroidLogic
                 string jsonObject = JsonConvert.SerializeObject(command.DataField);
                 Bundle bundle = new Bundle();
                 bundle.PutString("response_command", jsonObject);
-                Message message = MessageHandler.ObtainMessage(4);
+                Message message = MessageHandler.ObtainMessage((int)MessageType.COMMAND_RECEIVED);
                 message.Data = bundle;
                 MessageHandler.SendMessage(message);
             }
@@ -361,7 +361,7 @@ namespace SharpAndroidLogic
         public void DataSent(byte[] buffer)
         {
             // The raw frame bytes travel as the message object, with both args set to -1.
-            MessageHandler?.ObtainMessage(5, -1, -1, buffer).SendToTarget();
+            MessageHandler?.ObtainMessage((int)MessageType.COMMAND_SENT, -1, -1, buffer).SendToTarget();
         }
 
         /// <summary>
