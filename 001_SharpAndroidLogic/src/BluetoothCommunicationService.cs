@@ -147,14 +147,14 @@ namespace SharpAndroidLogic
         /// </summary>
         public void Write(byte[] @out)
         {
-            ConnectedThread r;
+            ConnectedThread connectedThread;
             lock (this)
             {
                 if (State != ConnectionState.STATE_CONNECTED)
                     return;
-                r = _connectedThread;
+                connectedThread = _connectedThread;
             }
-            r.Write(@out);
+            connectedThread.Write(@out);
         }
         
         /// <summary>

@@ -180,7 +180,7 @@ namespace SharpAndroidLogic
 
         public void Write(byte[] @out)
         {
-            ConnectedThread r;
+            ConnectedThread connectedThread;
 
             // The thread is read under the lock and used outside it, so a slow write does not
             // block state changes.
@@ -188,12 +188,12 @@ namespace SharpAndroidLogic
             {
                 if (State != ConnectionState.STATE_CONNECTED)
                     return;
-                r = _connectedThread;
+                connectedThread = _connectedThread;
             }
 
             // IOException from the port is logged in ConnectedThread and then rethrown to the
             // caller here.
-            r.Write(@out);
+            connectedThread.Write(@out);
         }
 
         /// <summary>
@@ -201,16 +201,16 @@ namespace SharpAndroidLogic
         /// </summary>
         public void PrepareToWrite()
         {
-            ConnectedThread r;
+            ConnectedThread connectedThread;
 
             lock (this)
             {
                 if (State != ConnectionState.STATE_CONNECTED)
                     return;
-                r = _connectedThread;
+                connectedThread = _connectedThread;
             }
 
-            r.PrepareToWrite();
+            connectedThread.PrepareToWrite();
         }
 
         /// <summary>
@@ -218,16 +218,16 @@ namespace SharpAndroidLogic
         /// </summary>
         public void FinishWrite()
         {
-            ConnectedThread r;
+            ConnectedThread connectedThread;
 
             lock (this)
             {
                 if (State != ConnectionState.STATE_CONNECTED)
                     return;
-                r = _connectedThread;
+                connectedThread = _connectedThread;
             }
 
-            r.FinishWrite();
+            connectedThread.FinishWrite();
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
