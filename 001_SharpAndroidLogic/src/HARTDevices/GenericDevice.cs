@@ -53,9 +53,9 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public virtual GenericResponse<string> InterpretDisplayModeResponse(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
-            return r;
+            var response = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response);
+            return response;
         }
 
         /// <summary>
@@ -70,9 +70,9 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public virtual GenericResponse<string> InterpretAlarmSetting(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
-            return r;
+            var response = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response);
+            return response;
         }
 
         /// <summary>
@@ -87,9 +87,9 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public virtual GenericResponse<string> InterpretProtectModeResponse(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
-            return r;
+            var response = new GenericResponse<string>();
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response);
+            return response;
         }
     }
 }

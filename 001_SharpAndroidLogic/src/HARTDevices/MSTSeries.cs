@@ -5,8 +5,8 @@ namespace SharpAndroidLogic.HARTDevices
 {
     public class MSTSeries : GenericDevice
     {
-        public MSTSeries(CommunicationManager commManager, ResponseCodeInterpreter r)
-            : base(commManager, r)
+        public MSTSeries(CommunicationManager commManager, ResponseCodeInterpreter responseCodeInterpreter)
+            : base(commManager, responseCodeInterpreter)
         {
             ImplementsWriteAlarmSetting = true;
             Tag = "MST";
@@ -212,21 +212,21 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public SensorSetupResponse InterpretSensorSetup(DataField commandResponse)
         {
-            var r = new SensorSetupResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new SensorSetupResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.SensorTypeCode = commandResponse.Data[0];
-                r.SensorType = CommonTables.TemperatureSensorType.ContainsKey(commandResponse.Data[0]) ? CommonTables.TemperatureSensorType[commandResponse.Data[0]] : "?";
-                r.SensorWiring = CommonTables.TemperatureSensorWires.ContainsKey(commandResponse.Data[2]) ? CommonTables.TemperatureSensorWires[commandResponse.Data[2]] : "?";
-                r.SensorOffset = TypeConverter.BytesToFloat(commandResponse.Data, 4);
+                response.SensorTypeCode = commandResponse.Data[0];
+                response.SensorType = CommonTables.TemperatureSensorType.ContainsKey(commandResponse.Data[0]) ? CommonTables.TemperatureSensorType[commandResponse.Data[0]] : "?";
+                response.SensorWiring = CommonTables.TemperatureSensorWires.ContainsKey(commandResponse.Data[2]) ? CommonTables.TemperatureSensorWires[commandResponse.Data[2]] : "?";
+                response.SensorOffset = TypeConverter.BytesToFloat(commandResponse.Data, 4);
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
 
@@ -250,19 +250,19 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public override GenericResponse<string> InterpretAlarmSetting(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<string>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 // In the command 147 reply, the alarm code sits at byte 2, not byte 0.
-                r.Response = CommonTables.AlarmSelectionCodes.ContainsKey(commandResponse.Data[2]) ? CommonTables.AlarmSelectionCodes[commandResponse.Data[2]] : "?";
+                response.Response = CommonTables.AlarmSelectionCodes.ContainsKey(commandResponse.Data[2]) ? CommonTables.AlarmSelectionCodes[commandResponse.Data[2]] : "?";
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
     }
 

@@ -10,7 +10,7 @@ namespace SharpAndroidLogic.HARTDevices
     /// </summary>
     public class RP2000 : GenericDevice
     {
-        public RP2000(CommunicationManager commManager, ResponseCodeInterpreter r) : base(commManager, r)
+        public RP2000(CommunicationManager commManager, ResponseCodeInterpreter responseCodeInterpreter) : base(commManager, responseCodeInterpreter)
         {
             ImplementsSimpleDisplayMode = true;
             DisplayModeDictionary = CommonTables.DisplayMode;
@@ -145,19 +145,19 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public override GenericResponse<string> InterpretAlarmSetting(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<string>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 // An unknown code gives "?"; an empty Data array throws and leaves Response null.
-                r.Response = CommonTables.AlarmSelectionCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.AlarmSelectionCodes[commandResponse.Data[0]] : "?";
+                response.Response = CommonTables.AlarmSelectionCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.AlarmSelectionCodes[commandResponse.Data[0]] : "?";
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         /// <summary>
@@ -172,18 +172,18 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public override GenericResponse<string> InterpretDisplayModeResponse(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<string>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.Response = CommonTables.DisplayMode.ContainsKey(commandResponse.Data[0]) ? CommonTables.DisplayMode[commandResponse.Data[0]] : "?";
+                response.Response = CommonTables.DisplayMode.ContainsKey(commandResponse.Data[0]) ? CommonTables.DisplayMode[commandResponse.Data[0]] : "?";
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
         /// <summary>
         /// Command 192
@@ -199,18 +199,18 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public override GenericResponse<string> InterpretProtectModeResponse(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<string>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.Response = CommonTables.WriteProtectCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.WriteProtectCodes[commandResponse.Data[0]] : "?";
+                response.Response = CommonTables.WriteProtectCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.WriteProtectCodes[commandResponse.Data[0]] : "?";
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
     }
 

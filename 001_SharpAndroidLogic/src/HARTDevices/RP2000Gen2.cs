@@ -9,8 +9,8 @@ namespace SharpAndroidLogic.HARTDevices
     /// </summary>
     public class RP2000Gen2 : RP2000
     {
-        public RP2000Gen2(CommunicationManager commManager, ResponseCodeInterpreter r)
-            : base(commManager, r)
+        public RP2000Gen2(CommunicationManager commManager, ResponseCodeInterpreter responseCodeInterpreter)
+            : base(commManager, responseCodeInterpreter)
         {
             ImplementsSimpleDisplayMode = false;
             ImplementsWriteAlarmSetting = true;
@@ -36,25 +36,25 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public TrimPointsResponse InterpretReadPressureTrimPoints(DataField commandResponse)
         {
-            var r = new TrimPointsResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new TrimPointsResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 var rxData = commandResponse.Data;
-                r.DeviceVariableCode = rxData[0];
-                r.PointsUnitsCode = rxData[1];
+                response.DeviceVariableCode = rxData[0];
+                response.PointsUnitsCode = rxData[1];
                 // Layout: variable code, units code, lower float at offset 2, upper float at
                 // offset 6, so at least 10 bytes are needed before the catch is avoided.
-                r.PointsUnits = CommonTables.EngineeringUnitsCodes.ContainsKey(rxData[1]) ? CommonTables.EngineeringUnitsCodes[rxData[1]] : "?";
-                r.LowerPointValue = TypeConverter.BytesToFloat(rxData, 2);
-                r.UpperPointValue = TypeConverter.BytesToFloat(rxData, 6);
+                response.PointsUnits = CommonTables.EngineeringUnitsCodes.ContainsKey(rxData[1]) ? CommonTables.EngineeringUnitsCodes[rxData[1]] : "?";
+                response.LowerPointValue = TypeConverter.BytesToFloat(rxData, 2);
+                response.UpperPointValue = TypeConverter.BytesToFloat(rxData, 6);
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         /// <summary>
@@ -136,22 +136,22 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public UserUnitsConfigResponse InterpretUserUnitsConfiguration(DataField commandResponse)
         {
-            var r = new UserUnitsConfigResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new UserUnitsConfigResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 var unitsCode = commandResponse.Data[0];
-                r.BaseUnitsCode = unitsCode;
-                r.BaseUnits = CommonTables.EngineeringUnitsCodes.ContainsKey(unitsCode) ? CommonTables.EngineeringUnitsCodes[unitsCode] : "?";
-                r.SuperiorValue = TypeConverter.BytesToFloat(commandResponse.Data, 1);
-                r.InferiorValue = TypeConverter.BytesToFloat(commandResponse.Data, 5);
+                response.BaseUnitsCode = unitsCode;
+                response.BaseUnits = CommonTables.EngineeringUnitsCodes.ContainsKey(unitsCode) ? CommonTables.EngineeringUnitsCodes[unitsCode] : "?";
+                response.SuperiorValue = TypeConverter.BytesToFloat(commandResponse.Data, 1);
+                response.InferiorValue = TypeConverter.BytesToFloat(commandResponse.Data, 5);
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         /// <summary>
@@ -179,47 +179,47 @@ namespace SharpAndroidLogic.HARTDevices
             //Modify flags
             var data = new byte[7];
             byte flags = 0;
-            foreach (var s in screenSettingsCollection)
+            foreach (var screen in screenSettingsCollection)
             {
-                var i = s.ScreenIndex.Value;
+                var i = screen.ScreenIndex.Value;
                 // Each screen's mode is a bit at its index; for example modes 1,0,1 on screens
                 // 0,1,2 give flags 1+0+4 = 5. Mode values above 1 would spill into neighbouring
                 // bits.
-                flags += (byte)(s.ScreenMode.Value * Math.Pow(2, i));
+                flags += (byte)(screen.ScreenMode.Value * Math.Pow(2, i));
                 // Screen i owns bytes 2i+1 and 2i+2, so screen 2 uses bytes 5 and 6 of the 7-byte
                 // payload.
-                data[2 * i + 1] = s.ScreenVariable.Value; //ScreenVariableData
-                data[2 * i + 2] = s.ScreenPrecision.Value; //ScreenPrecisionData
+                data[2 * i + 1] = screen.ScreenVariable.Value; //ScreenVariableData
+                data[2 * i + 2] = screen.ScreenPrecision.Value; //ScreenPrecisionData
             }
             data[0] = flags;
             CommManager.SendAsync(0x86, data, source);
         }
         public ScreenSettingsResponse InterpretScreenSettings(DataField commandResponse)
         {
-            var r = new ScreenSettingsResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new ScreenSettingsResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 ScreenSettings[] screenSettings = new ScreenSettings[3];
                 for (int i = 0; i < 3; i++)
                 {
-                    var s = new ScreenSettings(i);
+                    var screen = new ScreenSettings(i);
                     // Bit i of byte 0 gives screen i's mode, the reverse of the packing in
                     // WriteDisplaySettings.
                     var screenFlagValue = IsDisplayFlagSet(commandResponse.Data[0], i);
-                    s.ScreenMode = screenFlagValue ? (byte)1 : (byte)0;
-                    s.ScreenVariable = commandResponse.Data[2 * i + 1];
-                    s.ScreenPrecision = commandResponse.Data[2 * i + 2];
-                    screenSettings[i] = s;
+                    screen.ScreenMode = screenFlagValue ? (byte)1 : (byte)0;
+                    screen.ScreenVariable = commandResponse.Data[2 * i + 1];
+                    screen.ScreenPrecision = commandResponse.Data[2 * i + 2];
+                    screenSettings[i] = screen;
                 }
-                r.ScreenSettingsCollection = screenSettings;
+                response.ScreenSettingsCollection = screenSettings;
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         /// <summary>
@@ -252,19 +252,19 @@ namespace SharpAndroidLogic.HARTDevices
 
         public LinearizationConfigResponse InterpretLinearizationConfiguration(DataField commandResponse)
         {
-            var r = new LinearizationConfigResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new LinearizationConfigResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.Mode = CommonTables.OnOff.ContainsKey(commandResponse.Data[0]) ? CommonTables.OnOff[commandResponse.Data[0]] : "?"; 
-                r.NumberOfPoints = commandResponse.Data[1];
+                response.Mode = CommonTables.OnOff.ContainsKey(commandResponse.Data[0]) ? CommonTables.OnOff[commandResponse.Data[0]] : "?"; 
+                response.NumberOfPoints = commandResponse.Data[1];
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         public void ReadLinearizationPoints(string source)
@@ -285,9 +285,9 @@ namespace SharpAndroidLogic.HARTDevices
 
         public PointResponse InterpretLinearizationPoints(DataField commandResponse)
         {
-            var r = new PointResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new PointResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 // A 9-byte reply is one numbered point; a 40-byte reply is 5 unnumbered x/y pairs
@@ -298,7 +298,7 @@ namespace SharpAndroidLogic.HARTDevices
                     byte pointNumber = commandResponse.Data[0];
                     float xValue = TypeConverter.BytesToFloat(commandResponse.Data, 1);
                     float yValue = TypeConverter.BytesToFloat(commandResponse.Data, 5);
-                    r.Points.Add(new NumberedPoint<float?>(xValue, yValue, pointNumber));
+                    response.Points.Add(new NumberedPoint<float?>(xValue, yValue, pointNumber));
                 }
                 else if (commandResponse.Data.Length == 40)
                 {
@@ -306,15 +306,15 @@ namespace SharpAndroidLogic.HARTDevices
                     {
                         float xValue = TypeConverter.BytesToFloat(commandResponse.Data, 8 * i);
                         float yValue = TypeConverter.BytesToFloat(commandResponse.Data, 4 + 8*i);
-                        r.Points.Add(new NumberedPoint<float?>(xValue, yValue, i));
+                        response.Points.Add(new NumberedPoint<float?>(xValue, yValue, i));
                     }
                 }
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         public void ReadTransferTableConfiguration(string source)
@@ -330,18 +330,18 @@ namespace SharpAndroidLogic.HARTDevices
 
         public GenericResponse<byte?> InterpretTransferTableConfiguration(DataField commandResponse)
         {
-            var r = new GenericResponse<byte?>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<byte?>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.Response = commandResponse.Data[0];
+                response.Response = commandResponse.Data[0];
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         public void ReadTransferTablePoints(string source)
@@ -362,9 +362,9 @@ namespace SharpAndroidLogic.HARTDevices
 
         public PointResponse InterpretTransferTablePoints(DataField commandResponse)
         {
-            var r = new PointResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new PointResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 if (commandResponse.Data.Length == 9)
@@ -372,7 +372,7 @@ namespace SharpAndroidLogic.HARTDevices
                     byte pointNumber = commandResponse.Data[0];
                     float xValue = TypeConverter.BytesToFloat(commandResponse.Data, 1);
                     float yValue = TypeConverter.BytesToFloat(commandResponse.Data, 5);
-                    r.Points.Add(new NumberedPoint<float?>(xValue, yValue, pointNumber));
+                    response.Points.Add(new NumberedPoint<float?>(xValue, yValue, pointNumber));
                 }
                 else if (commandResponse.Data.Length == 168)
                 {
@@ -380,15 +380,15 @@ namespace SharpAndroidLogic.HARTDevices
                     {
                         float xValue = TypeConverter.BytesToFloat(commandResponse.Data, 8 * i);
                         float yValue = TypeConverter.BytesToFloat(commandResponse.Data, 4 + 8 * i);
-                        r.Points.Add(new NumberedPoint<float?>(xValue, yValue, i));
+                        response.Points.Add(new NumberedPoint<float?>(xValue, yValue, i));
                     }
                 }
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
     }

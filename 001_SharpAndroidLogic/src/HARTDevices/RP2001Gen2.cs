@@ -8,8 +8,8 @@ namespace SharpAndroidLogic.HARTDevices
     /// </summary>
     public class RP2001Gen2 : RP2000Gen2
     {
-        public RP2001Gen2(CommunicationManager commManager, ResponseCodeInterpreter r)
-            : base(commManager, r)
+        public RP2001Gen2(CommunicationManager commManager, ResponseCodeInterpreter responseCodeInterpreter)
+            : base(commManager, responseCodeInterpreter)
         {
             ImplementsSimpleDisplayMode = false;
             ImplementsWriteAlarmSetting = true;
@@ -71,9 +71,9 @@ namespace SharpAndroidLogic.HARTDevices
 
         public TotalizationConfigResponse InterpretTotalizationConfiguration(DataField commandResponse)
         {
-            var r = new TotalizationConfigResponse();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new TotalizationConfigResponse();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
                 // Two reply layouts are accepted. The 12-byte one has an extra leading on/off mode
@@ -81,30 +81,30 @@ namespace SharpAndroidLogic.HARTDevices
                 // lengths leave the fields unset.
                 if (commandResponse.Data.Length == 10)
                 {
-                    r.Units = CommonTables.EngineeringUnitsCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.EngineeringUnitsCodes[commandResponse.Data[0]] : "?";
-                    r.MaxFlow = TypeConverter.BytesToFloat(commandResponse.Data, 1);
-                    r.Increment = TypeConverter.BytesToFloat(commandResponse.Data, 5);
-                    r.ResetModeCode = commandResponse.Data[9];
-                    r.ResetMode = CommonTables.SPTTotalizationResetCodes.ContainsKey(commandResponse.Data[9]) ? CommonTables.SPTTotalizationResetCodes[commandResponse.Data[9]] : "?";
+                    response.Units = CommonTables.EngineeringUnitsCodes.ContainsKey(commandResponse.Data[0]) ? CommonTables.EngineeringUnitsCodes[commandResponse.Data[0]] : "?";
+                    response.MaxFlow = TypeConverter.BytesToFloat(commandResponse.Data, 1);
+                    response.Increment = TypeConverter.BytesToFloat(commandResponse.Data, 5);
+                    response.ResetModeCode = commandResponse.Data[9];
+                    response.ResetMode = CommonTables.SPTTotalizationResetCodes.ContainsKey(commandResponse.Data[9]) ? CommonTables.SPTTotalizationResetCodes[commandResponse.Data[9]] : "?";
                 }
                 else if (commandResponse.Data.Length == 12)
                 {
                     var mode = commandResponse.Data[0];
-                    r.ModeCode = mode;
-                    r.Mode = CommonTables.OnOff.ContainsKey(mode) ? CommonTables.OnOff[mode] : "?";
-                    r.Units = CommonTables.EngineeringUnitsCodes.ContainsKey(commandResponse.Data[1]) ? CommonTables.EngineeringUnitsCodes[commandResponse.Data[1]] : "?";
-                    r.MaxFlow = TypeConverter.BytesToFloat(commandResponse.Data, 2);
-                    r.Increment = TypeConverter.BytesToFloat(commandResponse.Data, 6);
-                    r.ResetModeCode = commandResponse.Data[10];
-                    r.ResetMode = CommonTables.SPTTotalizationResetCodes.ContainsKey(commandResponse.Data[10]) ? CommonTables.SPTTotalizationResetCodes[commandResponse.Data[10]] : "?";
-                    r.OverflowCount = commandResponse.Data[11];
+                    response.ModeCode = mode;
+                    response.Mode = CommonTables.OnOff.ContainsKey(mode) ? CommonTables.OnOff[mode] : "?";
+                    response.Units = CommonTables.EngineeringUnitsCodes.ContainsKey(commandResponse.Data[1]) ? CommonTables.EngineeringUnitsCodes[commandResponse.Data[1]] : "?";
+                    response.MaxFlow = TypeConverter.BytesToFloat(commandResponse.Data, 2);
+                    response.Increment = TypeConverter.BytesToFloat(commandResponse.Data, 6);
+                    response.ResetModeCode = commandResponse.Data[10];
+                    response.ResetMode = CommonTables.SPTTotalizationResetCodes.ContainsKey(commandResponse.Data[10]) ? CommonTables.SPTTotalizationResetCodes[commandResponse.Data[10]] : "?";
+                    response.OverflowCount = commandResponse.Data[11];
                 }
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         public void WriteTotalizationMode(byte newMode, string source)
@@ -114,18 +114,18 @@ namespace SharpAndroidLogic.HARTDevices
         }
         public GenericResponse<string> InterpretTotalizationMode(DataField commandResponse)
         {
-            var r = new GenericResponse<string>();
-            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r))
-                return r;
+            var response = new GenericResponse<string>();
+            if (RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response))
+                return response;
             try
             {
-                r.Response = CommonTables.OnOff.ContainsKey(commandResponse.Data[0]) ? CommonTables.OnOff[commandResponse.Data[0]] : "?";
+                response.Response = CommonTables.OnOff.ContainsKey(commandResponse.Data[0]) ? CommonTables.OnOff[commandResponse.Data[0]] : "?";
             }
             catch
             {
-                return r;
+                return response;
             }
-            return r;
+            return response;
         }
 
         public void ResetTotalization(string source)
@@ -135,10 +135,10 @@ namespace SharpAndroidLogic.HARTDevices
 
         public InterpretedResponse InterpretResetTotalization(DataField commandResponse)
         {
-            var r = new InterpretedResponse();
+            var response = new InterpretedResponse();
             // Only the response code matters here; the reply has no data to decode.
-            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, r);
-            return r;
+            RespCodeInterpreter.CheckResponseCodeErrors(commandResponse, response);
+            return response;
         }
     }
 

@@ -7,8 +7,8 @@ namespace SharpAndroidLogic.HARTDevices
     /// </summary>
     public class RP2002or2003Gen2 : RP2000Gen2
     {
-        public RP2002or2003Gen2(CommunicationManager commManager, ResponseCodeInterpreter r)
-            : base(commManager, r)
+        public RP2002or2003Gen2(CommunicationManager commManager, ResponseCodeInterpreter responseCodeInterpreter)
+            : base(commManager, responseCodeInterpreter)
         {
             ImplementsSimpleDisplayMode = false;
             ImplementsWriteAlarmSetting = true;
