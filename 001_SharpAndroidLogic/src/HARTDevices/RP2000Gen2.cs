@@ -67,7 +67,7 @@ namespace SharpAndroidLogic.HARTDevices
             data[0] = 0; // Primary variable
             // The second byte picks the trim point: 0x02 for the upper point and 0x01 for the
             // lower point, both going through the same command.
-            data[1] = 0x02; //from upper line to the 20mA
+            data[1] = (byte)TrimPoints.UpperTrimPoint; //from upper line to the 20mA
             data[2] = pressureUnits;
             Array.Copy(pressureHighBytes, 0, data, 3, 4);
             CommManager.SendAsync(0x52, data, source);
@@ -81,7 +81,7 @@ namespace SharpAndroidLogic.HARTDevices
             var pressureLowBytes = TypeConverter.FloatToBytes(pressureLow);
             var data = new byte[7];
             data[0] = 0; // Primary variable
-            data[1] = 0x01; //trim the lower line
+            data[1] = (byte)TrimPoints.LowerTrimPoint; //trim the lower line
             data[2] = pressureUnits;
             Array.Copy(pressureLowBytes, 0, data, 3, 4);
             CommManager.SendAsync(0x52, data, source);
