@@ -19,7 +19,7 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public void ReadSensorSetup(string source)
         {
-            CommManager.SendAsync((byte)146, source);
+            CommManager.SendAsync(146, source);
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace SharpAndroidLogic.HARTDevices
         /// </summary>
         public void ReadSensorDisplayAndAlarm(string source)
         {
-            CommManager.SendAsync((byte)147, source);
+            CommManager.SendAsync(147, source);
         }
 
 
@@ -189,7 +189,7 @@ namespace SharpAndroidLogic.HARTDevices
             Array.Copy(TypeConverter.FloatToBytes(lowerRange), 0, data, 5, 4);
             // The range write is sent before the sensor write, and both go out without waiting for
             // either reply, each tagged with its own source.
-            CommManager.SendAsync((byte)0x23, data, logTag);
+            CommManager.SendAsync(0x23, data, logTag);
             var dataSensor = new byte[12];
             dataSensor[0] = sensorCode;
             dataSensor[2] = wiringCode;
@@ -198,7 +198,7 @@ namespace SharpAndroidLogic.HARTDevices
             dataSensor[1] = 0xFF; //Minimum Sensor Value
             dataSensor[3] = 0xF0; //Maximum Sensor Value
             Array.Copy(TypeConverter.FloatToBytes(offset), 0, dataSensor, 4, 4);
-            CommManager.SendAsync((byte)186, dataSensor, responseTag);
+            CommManager.SendAsync(186, dataSensor, responseTag);
         }
 
         public void WriteSensorSetup(byte sensorCode, float offset, string logTag, string responseTag)
@@ -242,7 +242,7 @@ namespace SharpAndroidLogic.HARTDevices
                 return;
             }
             var data = new byte[] { 0x00, 0x03, alarmCode };
-            CommManager.SendAsync((byte)0xBB, data, source);
+            CommManager.SendAsync(0xBB, data, source);
         }
 
         /// <summary>
