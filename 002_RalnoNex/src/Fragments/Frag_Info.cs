@@ -453,10 +453,10 @@ namespace RalnoNex.Fragments
                     AssemblyNumber = assemblyNumberResponse.AssemblyNumber;
                     break;
                 case "INFO - ASSEMBLY NUMBER - WRITE":
-                    AssemblyNumberResponse assemblyNumberResponse2 = mCommandInterpreter.InterpretAssemblyNumber(commandResponse);
-                    WarningsAssemblyNumber = assemblyNumberResponse2.ResponseCode;
+                    AssemblyNumberResponse assemblyNumberWriteResponse = mCommandInterpreter.InterpretAssemblyNumber(commandResponse);
+                    WarningsAssemblyNumber = assemblyNumberWriteResponse.ResponseCode;
                     LastUpdateAssemblyNumber = actualTime;
-                    AssemblyNumber = assemblyNumberResponse2.AssemblyNumber;
+                    AssemblyNumber = assemblyNumberWriteResponse.AssemblyNumber;
 
                     // For MSTSeries devices the long address is rebuilt from the write reply so
                     // later commands still reach the device after its identity changes. The cast
@@ -967,11 +967,11 @@ namespace RalnoNex.Fragments
             // Only one picker may be open at a time, keyed by the "dateFragment" tag.
             if (FragmentManager.FindFragmentByTag("dateFragment") != null) return;
 
-            var fragment = FragmentManager.BeginTransaction();
+            var transaction = FragmentManager.BeginTransaction();
             // The current text is passed in as the picker's starting value.
             var pickerFragment = new Frag_DatePicker(mNdtDate.Text);
             pickerFragment.OnDatePicked += UpdateDate;
-            pickerFragment.Show(fragment, "dateFragment");
+            pickerFragment.Show(transaction, "dateFragment");
         }
     }
 }
