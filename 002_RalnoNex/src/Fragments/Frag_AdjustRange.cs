@@ -331,11 +331,10 @@ namespace RalnoNex.Fragments
         /// </summary>
         private void CommandReceived(DataField commandResponse)
         {
-            DateTime date = DateTime.Now;
             // The colons and slashes are escaped so they stay literal instead of becoming the
             // current culture's separators. The result is two-digit hour, minute and second, two
             // spaces, then day, month and two-digit year.
-            string dateTimeStr = date.ToString(@"HH\:mm\:ss  dd\/MM\/yy");
+            string dateTimeStr = DateTime.Now.ToString(@"HH\:mm\:ss  dd\/MM\/yy");
 
             switch (commandResponse.Tag)
             {
