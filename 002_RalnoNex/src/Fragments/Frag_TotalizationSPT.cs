@@ -276,10 +276,9 @@ namespace RalnoNex.Fragments
         private void CommandReceived(DataField commandResponse)
         {
 
-            DateTime now = DateTime.Now;
             // Time shown as "last update". The format escapes ':' and '/' so the current culture's
             // separators are not substituted, e.g. "14:05:09  03/07/24".
-            string lastUpdate = now.ToString(@"HH\:mm\:ss  dd\/MM\/yy");
+            string lastUpdate = DateTime.Now.ToString(@"HH\:mm\:ss  dd\/MM\/yy");
             switch (commandResponse.Tag)
             {
                 case "TOTALIZATION SPT - TOTALIZATION - READ":
@@ -329,15 +328,15 @@ namespace RalnoNex.Fragments
                 // The configuration write reply has no mode or overflow count to show, so those
                 // fields keep their last read values.
                 case "TOTALIZATION SPT - CONFIGURATIONS - WRITE":
-                    TotalizationConfigResponse resetConfigs = mRP2001Gen2Device?.InterpretTotalizationConfiguration(commandResponse);
+                    TotalizationConfigResponse writtenConfigs = mRP2001Gen2Device?.InterpretTotalizationConfiguration(commandResponse);
 
                     LastUpdateTotalizationOpts = lastUpdate;
-                    WarningsTotalizationOpts = resetConfigs.ResponseCode;
+                    WarningsTotalizationOpts = writtenConfigs.ResponseCode;
 
-                    FlowOptUnits = resetConfigs.Units;
-                    MaxFlow = resetConfigs.MaxFlow;
-                    Increment = resetConfigs.Increment;
-                    ResetMode = resetConfigs.ResetMode;
+                    FlowOptUnits = writtenConfigs.Units;
+                    MaxFlow = writtenConfigs.MaxFlow;
+                    Increment = writtenConfigs.Increment;
+                    ResetMode = writtenConfigs.ResetMode;
                     break;
             }
         }
