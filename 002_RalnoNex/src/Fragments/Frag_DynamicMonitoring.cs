@@ -15,7 +15,7 @@ namespace RalnoNex.Fragments
     private const string TAG = "++ FRAG_DYNAMIC_MONITORING ++";
 
     public int mPosition;
-    private int _refreshRate = 4; // Default
+    private int _refreshRate = DEFAULT_REFRESH_RATE; // Default
     private const int DEFAULT_REFRESH_RATE = 4;
     private bool _deviceVariablesIdentified;
 
