@@ -11,7 +11,7 @@ using System.Threading;
 
 using AlertDialog = Android.App.AlertDialog;
 using AndroidResource = Android.Resource;
-using Debug = Android.Util.Log;
+using Log = Android.Util.Log;
 using Fragment = Android.Support.V4.App.Fragment;
 
 using SharpAndroidLogic;
@@ -294,7 +294,7 @@ namespace RalnoNex.Fragments
         /// </summary>
         private void SetupTimer()
         {
-            Debug.Debug(TAG, "++++++NEW TIMER:" + _refreshRate.ToString() + "SECONDS");
+            Log.Debug(TAG, "++++++NEW TIMER:" + _refreshRate.ToString() + "SECONDS");
             // Started only once _timer is set: the callback re-arms _timer and may run at once.
             _timer = new Timer(_readVariables, null, Timeout.Infinite, -1);
             _timer.Change(0, -1);
@@ -355,7 +355,7 @@ namespace RalnoNex.Fragments
         {
             if (IsMonitoring)
             {
-                Debug.Debug(TAG, "READ PV AND CURRENT");
+                Log.Debug(TAG, "READ PV AND CURRENT");
                 mCommandInterpreter.ReadPV("MONITORING - PV - READ");
                 mCommandInterpreter.ReadCurrent("MONITORING & ADJUST CURRENT - CURRENT - READ");
                 // Rescheduled only while monitoring. Otherwise the callback disposes the timer, so
@@ -366,7 +366,7 @@ namespace RalnoNex.Fragments
             }
             else
             {
-                Debug.Debug(TAG, "DISPOSE TIMER");
+                Log.Debug(TAG, "DISPOSE TIMER");
                 _timer.Dispose();
             }
         }
@@ -381,21 +381,21 @@ namespace RalnoNex.Fragments
         {
 
             // only stop/start timer if changing in or out of monitoring tab
-            bool bothArePositions = (currentPosition != mPosition && newPosition != mPosition);
+            bool neitherIsThisTab = (currentPosition != mPosition && newPosition != mPosition);
             // The non-short-circuit | evaluates both operands. That is harmless here, since both
             // are plain bools.
-            if (!IsMonitoring | (bothArePositions))
+            if (!IsMonitoring | (neitherIsThisTab))
                 return;
 
             if (newPosition != mPosition)
             {
-                Debug.Debug(TAG, "+ STOP MONITORING +");
+                Log.Debug(TAG, "+ STOP MONITORING +");
                 StopMonitoring();
             }
 
             else
             {
-                Debug.Debug(TAG, "+ START MONITORING +");
+                Log.Debug(TAG, "+ START MONITORING +");
                 StartMonitoring();
             }
 
