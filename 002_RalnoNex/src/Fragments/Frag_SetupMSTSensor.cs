@@ -153,36 +153,36 @@ namespace RalnoNex.Fragments
                 // RegisterButtonClicks, or no case is ever hit.
                 case "SETUP MST SENSOR - SENSOR INFO - READ":
                     {
-                        SensorSetupResponse r = mMSTDevice?.InterpretSensorSetup(commandResponse);
+                        SensorSetupResponse sensorSetup = mMSTDevice?.InterpretSensorSetup(commandResponse);
 
-                        WarningsSensorType = r.ResponseCode;
+                        WarningsSensorType = sensorSetup.ResponseCode;
                         LastUpdateSensorType = timestamp;
 
                         // Only the read stops the spinner, because only the refresh button starts
                         // it.
                         mBtnRefreshSensorType.StopRefresh();
 
-                        SensorType = r.SensorType;
-                        SensorWiring = r.SensorWiring;
-                        SensorOffset = r.SensorOffset;
+                        SensorType = sensorSetup.SensorType;
+                        SensorWiring = sensorSetup.SensorWiring;
+                        SensorOffset = sensorSetup.SensorOffset;
 
                         // This also sets the device's PV classification, not only the units label.
-                        SetupSensorUnits(r.SensorTypeCode);
+                        SetupSensorUnits(sensorSetup.SensorTypeCode);
 
                         break;
                     }
                 case "SETUP MST SENSOR - SENSOR INFO - WRITE":
                     {
-                        SensorSetupResponse r = mMSTDevice?.InterpretSensorSetup(commandResponse);
+                        SensorSetupResponse sensorSetup = mMSTDevice?.InterpretSensorSetup(commandResponse);
 
-                        WarningsSensorType = r.ResponseCode;
+                        WarningsSensorType = sensorSetup.ResponseCode;
                         LastUpdateSensorType = timestamp;
 
-                        SensorType = r.SensorType;
-                        SensorWiring = r.SensorWiring;
-                        SensorOffset = r.SensorOffset;
+                        SensorType = sensorSetup.SensorType;
+                        SensorWiring = sensorSetup.SensorWiring;
+                        SensorOffset = sensorSetup.SensorOffset;
 
-                        SetupSensorUnits(r.SensorTypeCode);
+                        SetupSensorUnits(sensorSetup.SensorTypeCode);
 
                         break;
                     }
@@ -349,7 +349,7 @@ namespace RalnoNex.Fragments
 
             // The wiring row changes with the type chosen in the spinner, not with the type read
             // from the device.
-            mLylModifySensorWiring.Visibility = HasWiringOption(sensorTypeCode) ? ViewStates.Invisible : ViewStates.Visible;
+            mLylModifySensorWiring.Visibility = HasNoWiringOption(sensorTypeCode) ? ViewStates.Invisible : ViewStates.Visible;
 
             // The ranges are the same as in SetupSensorUnits: below 21 is °C, 21–22 is Ω, and
             // 23–27 is mV. For 28 and above, the previous units stay shown. For example, code 22
@@ -372,7 +372,7 @@ namespace RalnoNex.Fragments
         /// Codes 0–9 and 24 and above return true, and codes 10–23 return false. For example, 5
         /// gives true and 15 gives false.
         /// </summary>
-        static bool HasWiringOption(byte sensorTypeCode) => sensorTypeCode < 10 || sensorTypeCode > 23;
+        static bool HasNoWiringOption(byte sensorTypeCode) => sensorTypeCode < 10 || sensorTypeCode > 23;
 
         /// <summary>
         /// Sets both the current units label and the device's PV classification from the type code:
