@@ -304,8 +304,7 @@ namespace RalnoNex.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.fragment_adjust_current, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.fragment_adjust_current, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)

@@ -250,8 +250,7 @@ namespace RalnoNex.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(Resource.Layout.fragment_adjust_pressure, container, false);
-            return view;
+            return inflater.Inflate(Resource.Layout.fragment_adjust_pressure, container, false);
         }
 
 
