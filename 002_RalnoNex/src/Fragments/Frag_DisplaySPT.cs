@@ -236,9 +236,9 @@ namespace RalnoNex.Fragments
                     if (editor == null)
                         return;
 
-                    var mode = (byte)editor.ScreenMode;
-                    var variable = (byte)editor.ScreenVariableCode;
-                    var precision = (byte)editor.ScreenPrecision;
+                    var mode = editor.ScreenMode;
+                    var variable = editor.ScreenVariableCode;
+                    var precision = editor.ScreenPrecision;
 
                     screensInfo[i] = new ScreenSettings(i, mode, variable, precision);
                 }
