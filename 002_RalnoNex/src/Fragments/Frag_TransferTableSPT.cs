@@ -150,7 +150,7 @@ namespace RalnoNex.Fragments
 			base.OnCreate(savedInstanceState);
 
 			this.mCommManager = (Activity.Application as SharpApplication).mCommunicationManager;
-			this.mCommandInterpreter = (ConfigureHART)this.Activity as ConfigureHART == null ? null : ((ConfigureHART)this.Activity).mCommandInterpreter;
+			this.mCommandInterpreter = (ConfigureHART)this.Activity == null ? null : ((ConfigureHART)this.Activity).mCommandInterpreter;
 
 			(this.Activity as ConfigureHART).TableSPTCommandReceived += CommandReceived;
 			(this.Activity as ConfigureHART).TabChanged += OnTabChanged;
@@ -318,7 +318,7 @@ namespace RalnoNex.Fragments
 					PointEditor pointEditor = GetEditorAt(pointIndex);
 					Single x, y;
 					if (pointEditor != null && CheckPointInput(pointEditor, out x, out y)) {
-						mRPGen2Device.WriteTransferTablePoint((byte)pointIndex, x, y, "TABLE SPT - POINTS - WRITE");
+						mRPGen2Device.WriteTransferTablePoint(pointIndex, x, y, "TABLE SPT - POINTS - WRITE");
 					}
 				}
 				mLyrModifyTablePoints.Toggle();
