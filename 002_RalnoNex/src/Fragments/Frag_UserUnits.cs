@@ -142,7 +142,7 @@ namespace RalnoNex.Fragments
 			base.OnCreate(savedInstanceState);
 
 			this.mCommManager = (Activity.Application as SharpApplication).mCommunicationManager;
-			this.mCommandInterpreter = (ConfigureHART)this.Activity as ConfigureHART == null ? null : ((ConfigureHART)this.Activity).mCommandInterpreter;
+			this.mCommandInterpreter = (ConfigureHART)this.Activity == null ? null : ((ConfigureHART)this.Activity).mCommandInterpreter;
 
 			(this.Activity as ConfigureHART).UserUnitCommandReceived += CommandReceived;
 			(this.Activity as ConfigureHART).TabChanged += OnTabChanged;
