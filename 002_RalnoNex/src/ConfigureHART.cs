@@ -298,7 +298,7 @@ namespace RalnoNex
         {
             // From API 30 a custom toast view is no longer shown, so on those versions a plain
             // text toast is used instead.
-            if ((int)Build.VERSION.SdkInt < 30)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.R)
             {
                 CommandSentToast = new Toast(this) { Duration = ToastLength.Short };
                 var inflater = (LayoutInflater)GetSystemService(LayoutInflaterService);
@@ -461,7 +461,7 @@ namespace RalnoNex
 
         private void AdjustTabsWidth()
         {
-            if ((int)Build.VERSION.SdkInt >= 30)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.R)
                 mWidth = WindowManager.MaximumWindowMetrics.Bounds.Width();
             else
             {
@@ -532,8 +532,8 @@ namespace RalnoNex
 
         public void HideKeyboard(object sender, EventArgs e)
         {
-            // Flag 0 hides the keyboard unconditionally. With no focused view the token is null.
-            mInputManager?.HideSoftInputFromWindow(CurrentFocus?.WindowToken, 0);
+            // No flags hides the keyboard unconditionally. With no focused view the token is null.
+            mInputManager?.HideSoftInputFromWindow(CurrentFocus?.WindowToken, HideSoftInputFlags.None);
         }
 
         protected override void OnStop()
@@ -601,8 +601,7 @@ namespace RalnoNex
                             HARTErrorType.IO_EXCEPTION => HARTErrorType.IO_EXCEPTION,
                             _ => HARTErrorType.UNKNOWN_EXCEPTION,
                         };
-                        var commError = communicationError;
-                        _configHart.OnCommandReceived(commError);
+                        _configHart.OnCommandReceived(communicationError);
                         break;
 
                     case MessageType.CONNECTION_STATE_CHANGE:
