@@ -30,7 +30,7 @@ namespace RalnoNex
         /// </summary>
         public void HideKeyboard(object sender, System.EventArgs e)
         {
-            InputManager?.HideSoftInputFromWindow(CurrentFocus?.WindowToken, 0);
+            InputManager?.HideSoftInputFromWindow(CurrentFocus?.WindowToken, HideSoftInputFlags.None);
         }
     }
 }
