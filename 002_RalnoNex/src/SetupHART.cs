@@ -295,10 +295,9 @@ namespace RalnoNex {
 				// Change text to Stop
 				mBtnQueryShortAddress.SetText(Resource.String.txtStop);
 
-				// The loop variable is a byte, and the bound of 63 keeps i <= maxIndex from
+				// The loop variable is a byte, and the bound of 63 keeps i <= _maxAddressIndex from
 				// wrapping around; a bound of 255 would make the loop endless.
-				var maxIndex = _maxAddressIndex;
-				for (byte i = 0; i <= maxIndex; i++) {
+				for (byte i = 0; i <= _maxAddressIndex; i++) {
 					// Command 0 is queued for every address without waiting. The address is passed
 					// as the tag string so that each reply or timeout can be matched back to its
 					// address.
@@ -396,7 +395,7 @@ namespace RalnoNex {
 			var StartConnHART = new Intent(this, typeof(TestHART));
 			// Connection command 0 connects by short address, 11 connects by tag and 21 connects
 			// by long tag; TestHART reads these extras by their key strings.
-			StartConnHART.PutExtra("Hart Connection Command", 	0);
+			StartConnHART.PutExtra("Hart Connection Command", 	(int)HARTCommandType.CommandZero);
 			// Sent as sbyte, so the receiving side must read the extra with a signed byte getter.
 			// Values 0 to 63 fit without a sign change.
 			StartConnHART.PutExtra("Hart Short Address", 		(sbyte) _shortAddress);
@@ -414,7 +413,7 @@ namespace RalnoNex {
 
 			// Setup Intent to connect with tag
 			var StartConnHART = new Intent(this, typeof(TestHART));
-			StartConnHART.PutExtra("Hart Connection Command", 	11);
+			StartConnHART.PutExtra("Hart Connection Command", 	(int)HARTCommandType.CommandEleven);
 			// The tag is upper-cased before it is sent, while the long tag below is passed exactly
 			// as typed.
 			StartConnHART.PutExtra("Hart Tag", 					mEdtTag.Text.ToUpperInvariant());
@@ -432,7 +431,7 @@ namespace RalnoNex {
 
 			// Setup Intent to connect with long tag
 			var StartConnHART = new Intent(this, typeof(TestHART));
-			StartConnHART.PutExtra("Hart Connection Command", 		21);
+			StartConnHART.PutExtra("Hart Connection Command", 		(int)HARTCommandType.CommandTwentyOne);
 			StartConnHART.PutExtra("Hart Long Tag", 				mEdtLongTag.Text);
 			StartActivity(StartConnHART);
 			OverridePendingTransition(	Resource.Animation.animEnterRight,
