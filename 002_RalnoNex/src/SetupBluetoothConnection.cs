@@ -108,7 +108,7 @@ namespace RalnoNex
         {
             // Before Android 12 the static default adapter is used; from then on it comes from the
             // BluetoothManager service.
-            if ((int)Android.OS.Build.VERSION.SdkInt < (int)Android.OS.BuildVersionCodes.S)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.S)
             {
                 _bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
             }
@@ -186,7 +186,7 @@ namespace RalnoNex
 
             // Específicas para Android 6.0 e superiores, onde é necessário solicitar
             // as permissões em tempo de execução
-            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)Android.OS.BuildVersionCodes.M) 
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.M) 
             {
                 RequestPermissions();
             }
@@ -213,8 +213,8 @@ namespace RalnoNex
                 // Se o BT não estiver habilitado, abre uma janelinha 
                 //para quem estiver usando o aplicativo habilitar
                 var enableBtIntent = new Intent(BluetoothAdapter.ActionRequestEnable);
-                // Request code 2 is the one OnActivityResult checks for.
-                StartActivityForResult(enableBtIntent, 2);
+                // This request code is the one OnActivityResult checks for.
+                StartActivityForResult(enableBtIntent, (int)RequestCodes.REQUEST_ENABLE_BT);
             }
         }
 
@@ -323,7 +323,7 @@ namespace RalnoNex
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent? data)
         {
             // Only the enable-Bluetooth result is handled; any other request code is ignored.
-            if (requestCode == 2)
+            if (requestCode == (int)RequestCodes.REQUEST_ENABLE_BT)
             {
                 if (resultCode == Result.Ok)
                 {
@@ -467,15 +467,15 @@ namespace RalnoNex
             _bluetoothAdapter!.CancelDiscovery();
 
             // Obtém o MAC do dispositivo, exibido no segundo campo do card
-            string info = (((e.View as LinearLayout)!.GetChildAt(1) as TextView)!.Text);
+            string address = (((e.View as LinearLayout)!.GetChildAt(1) as TextView)!.Text);
 
-            Log.Debug(TAG, info);
+            Log.Debug(TAG, address);
 
             // Cria uma intent para ser passada para a próxima atividade
             // Essa intenção tem o MAC do dispositivo
             var intent = new Intent(this, typeof(TestBluetoothConnection));
             // The extra key has to match the one the test activity reads the address from.
-            intent.PutExtra("Bluetooth Device Address", info);
+            intent.PutExtra("Bluetooth Device Address", address);
 
             // Avisa que o dispositivo foi escolhido
             // (abre a atividade de teste passando o MAC)
@@ -502,7 +502,7 @@ namespace RalnoNex
 
                     // Bonded devices are already in the paired list, so only unbonded ones are
                     // added to the found list.
-                    if ((int)device.BondState != (int)Bond.Bonded) //se o item ainda não está na lista de pareados
+                    if (device.BondState != Bond.Bonded) //se o item ainda não está na lista de pareados
                     {
                         // Adiciona o dispositivo na lista visível
                         _newDevicesArrayAdapter!.Add(device);
