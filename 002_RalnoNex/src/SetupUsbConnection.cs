@@ -67,7 +67,7 @@ namespace RalnoNex
     private void RegisterClickEvents() {
       // The handler awaits the search, so clicking again during a search starts a second pass that
       // clears the adapter again.
-      mBtnSearchUsbDevices.Click += async (a, b) => await PopulateUsbDeviceListAsync();
+      mBtnSearchUsbDevices.Click += async (sender, e) => await PopulateUsbDeviceListAsync();
       mLsvUsbDevices.ItemClick += UsbDeviceClick;
     }
 
