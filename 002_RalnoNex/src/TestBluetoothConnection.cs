@@ -69,10 +69,10 @@ namespace RalnoNex {
 		}
 
 		void AttemptConnection() {
-			var adr 			= 	Intent.GetStringExtra("Bluetooth Device Address");
+			var address 		= 	Intent.GetStringExtra("Bluetooth Device Address");
 			// The address comes from an intent extra; if it is missing or malformed,
 			// GetRemoteDevice throws.
-			var chosenDevice 	= 	mBluetoothAdapter.GetRemoteDevice(adr);
+			var chosenDevice 	= 	mBluetoothAdapter.GetRemoteDevice(address);
 
 			// Starts/adds a new connect to ConnectionThread to BluetoothDevice
 			mCommManager.Connect(chosenDevice);
