@@ -18,15 +18,15 @@ namespace RalnoNex
         public ByteStringAdapter(Context context, Dictionary<byte, string> codesDictionary)
         {
             Context = context;
-            List<byte> l = new List<byte>();
+            List<byte> codes = new List<byte>();
             CodesDictionary = codesDictionary;
             // The keys are copied once, so later additions to the dictionary are not listed. Names
             // are still read from the dictionary on each draw.
             foreach (byte code in CodesDictionary.Keys.ToArray())
             {
-                l.Add(code);
+                codes.Add(code);
             }
-            ItemsCodes = l;
+            ItemsCodes = codes;
         }
 
         public override int Count
