@@ -31,13 +31,13 @@ namespace RalnoNex
 
             _maxAddressIndex = maxAddressIndex;
 
-            var count = new List<ShortAddressInfo>();
+            var addressInfo = new List<ShortAddressInfo>();
 
             // An upper bound of 63 keeps the byte counter from wrapping.
-            for (byte it = 0; it <= _maxAddressIndex; it++)
-                count.Add(new ShortAddressInfo(it, context.GetText(Resource.String.enumNone)));
+            for (byte shortAddress = 0; shortAddress <= _maxAddressIndex; shortAddress++)
+                addressInfo.Add(new ShortAddressInfo(shortAddress, context.GetText(Resource.String.enumNone)));
 
-            AddressInfo = count;
+            AddressInfo = addressInfo;
             Context = context;
         }
 
@@ -105,13 +105,13 @@ namespace RalnoNex
         // Reset all the manufacturer of an address
         public void ResetAll()
         {
-            var count = new List<ShortAddressInfo>();
+            var addressInfo = new List<ShortAddressInfo>();
 
             // Rebuilds every address with the "none" manufacturer, as the constructor does.
-            for (byte it = 0; it <= _maxAddressIndex; it++)
-                count.Add(new ShortAddressInfo(it, Context.GetText(Resource.String.enumNone)));
+            for (byte shortAddress = 0; shortAddress <= _maxAddressIndex; shortAddress++)
+                addressInfo.Add(new ShortAddressInfo(shortAddress, Context.GetText(Resource.String.enumNone)));
 
-            AddressInfo = count;
+            AddressInfo = addressInfo;
             NotifyDataSetChanged();
         }
 
