@@ -52,9 +52,9 @@ namespace RalnoNex
 			int initialHeight = viewToCollapse.MeasuredHeight;
 
 			// Instanciar la animación
-			Animation c = new AnimationCollapse(viewToCollapse, initialHeight);
-			c.Duration = 750;
-			viewToCollapse.StartAnimation(c);
+			Animation collapseAnimation = new AnimationCollapse(viewToCollapse, initialHeight);
+			collapseAnimation.Duration = 750;
+			viewToCollapse.StartAnimation(collapseAnimation);
 		}
         #endregion
 
