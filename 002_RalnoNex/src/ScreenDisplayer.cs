@@ -101,12 +101,12 @@ namespace RalnoNex
         }
 
         /// <summary>
-        /// The numPoint argument becomes ScreenIndex, which is zero-based and shown as ScreenIndex
+        /// The screenIndex argument becomes ScreenIndex, which is zero-based and shown as ScreenIndex
         /// + 1.
         /// </summary>
-        public ScreenDisplayer(Context context, int numPoint) : base(context)
+        public ScreenDisplayer(Context context, int screenIndex) : base(context)
         {
-            InitializeViews(numPoint);
+            InitializeViews(screenIndex);
         }
 
 
@@ -127,9 +127,9 @@ namespace RalnoNex
         /// <summary>
         /// Initialize the components
         /// </summary>
-        private void InitializeViews(int? numPoint = null)
+        private void InitializeViews(int? screenIndex = null)
         {
-            ScreenIndex = numPoint;
+            ScreenIndex = screenIndex;
 
             Inflate(base.Context, Resource.Layout.app_screen_displayer, this);
 

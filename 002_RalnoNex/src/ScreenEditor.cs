@@ -49,9 +49,9 @@ namespace RalnoNex
             InitializeViews();
         }
 
-        public ScreenEditor(Context context, int numPoint) : base(context)
+        public ScreenEditor(Context context, int screenIndex) : base(context)
         {
-            InitializeViews(numPoint);
+            InitializeViews(screenIndex);
         }
 
 
@@ -72,9 +72,9 @@ namespace RalnoNex
         /// <summary>
         /// Initialize the components
         /// </summary>
-        private void InitializeViews(int? numPoint = null)
+        private void InitializeViews(int? screenIndex = null)
         {
-            ScreenIndex = numPoint;
+            ScreenIndex = screenIndex;
 
             Inflate(base.Context, Resource.Layout.app_screen_editor, this);
 
