@@ -55,9 +55,7 @@ namespace RalnoNex
 		public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
 		{
             // inflate the view
-            View view = inflater.Inflate(Resource.Layout.app_frg_datepicker, container, false);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.app_frg_datepicker, container, false);
 		}
 
 
