@@ -32,7 +32,7 @@ namespace RalnoNex
                     CodesDictionary = CommonTables.EngineeringUnitsCodesTemperature;
                     
                     break;
-                case 0x41: // pressure classification
+                case ExpandedDeviceType.Pressure: // pressure classification
                     CodesDictionary = CommonTables.EngineeringUnitsCodesPressure;
                     
                     break;
@@ -44,7 +44,7 @@ namespace RalnoNex
                     CodesDictionary = CommonTables.EngineeringUnitsCodesMassFlow;
                     
                     break;
-                case 0xE0: //RP Gen1 classification
+                case ExpandedDeviceType.KFDAPressureSensor: //RP Gen1 classification
                     CodesDictionary = CommonTables.EngineeringUnitsCodesRPGen1;
                     
                     break;
@@ -60,7 +60,7 @@ namespace RalnoNex
                     CodesDictionary = CommonTables.EngineeringUnitsCodesMilivolts;
                     
                     break;
-                case 0xFE: //MST classification
+                case ExpandedDeviceType.KFDAMultiSensor: //MST classification
                     CodesDictionary = CommonTables.EngineeringUnitsCodesMST;
                     
                     break;
