@@ -68,8 +68,8 @@ namespace RalnoNex {
 				SharpActivatedToast = new Android.Widget.Toast(this) { Duration = Android.Widget.ToastLength.Long };			
 
 				// Create toast layout
-				LayoutInflater mInflater = (LayoutInflater) GetSystemService (LayoutInflaterService);
-				SharpActivatedToast.View = mInflater.Inflate (Resource.Layout.SharpActivatedCustomToast, null);
+				LayoutInflater inflater = (LayoutInflater) GetSystemService (LayoutInflaterService);
+				SharpActivatedToast.View = inflater.Inflate (Resource.Layout.SharpActivatedCustomToast, null);
 
 			// API has it, use custom text with default background
 			} else {
