@@ -34,10 +34,10 @@ namespace SharpAndroidLogic
         /// <param name="preambleLength">Number of 0xFF preamble bytes.</param>
         /// <param name="address">Short or long address; null takes the manager's address at send time.</param>
         /// <param name="commandNumber">The command number.</param>
-        /// <param name="responseCode">Status bytes; empty for a request.</param>
+        /// <param name="statusBytes">Status bytes; empty for a request.</param>
         /// <param name="data">The data bytes.</param>
-        public Command(int preambleLength, IAddress address, byte commandNumber, byte[] responseCode, byte[] data)
-            : this(preambleLength, address, commandNumber, responseCode, data, "")
+        public Command(int preambleLength, IAddress address, byte commandNumber, byte[] statusBytes, byte[] data)
+            : this(preambleLength, address, commandNumber, statusBytes, data, "")
         {
         }
 
@@ -47,10 +47,10 @@ namespace SharpAndroidLogic
         /// <param name="preambleLength">Number of 0xFF preamble bytes.</param>
         /// <param name="address">Short or long address; null takes the manager's address at send time.</param>
         /// <param name="commandNumber">The command number.</param>
-        /// <param name="responseCode">Status bytes; empty for a request.</param>
+        /// <param name="statusBytes">Status bytes; empty for a request.</param>
         /// <param name="data">The data bytes.</param>
         /// <param name="source">The tag carried to the reply.</param>
-        public Command(int preambleLength, IAddress address, byte commandNumber, byte[] responseCode, byte[] data, string source)
+        public Command(int preambleLength, IAddress address, byte commandNumber, byte[] statusBytes, byte[] data, string source)
         {
             if (preambleLength < 0)
             {
@@ -59,7 +59,7 @@ namespace SharpAndroidLogic
             PreambleLength = preambleLength;
             Address = address;
             CommandNumber = commandNumber;
-            ResponseCode = responseCode ?? new byte[] { };
+            StatusBytes = statusBytes ?? new byte[] { };
             Data = data ?? new byte[] { };
             Source = source;
             IsChecksumCorrect = true;
@@ -151,7 +151,7 @@ namespace SharpAndroidLogic
         /// <summary>
         /// The status bytes (response code, then field device status); empty in a request.
         /// </summary>
-        internal byte[] ResponseCode { get; set; }
+        internal byte[] StatusBytes { get; set; }
 
         /// <summary>
         /// The delimiter of a received frame; 0 for a frame built here, whose delimiter follows
@@ -178,7 +178,7 @@ namespace SharpAndroidLogic
         public byte[] ToByteArray()
         {
             byte[] address = AddressBytes();
-            int byteCount = ResponseCode.Length + Data.Length;
+            int byteCount = StatusBytes.Length + Data.Length;
             if (byteCount > byte.MaxValue)
             {
                 throw new InvalidOperationException("A frame carries at most 255 bytes after the byte count.");
@@ -187,7 +187,7 @@ namespace SharpAndroidLogic
             byte delimiter = ReceivedDelimiter;
             if (delimiter == 0)
             {
-                delimiter = ResponseCode.Length > 0 ? SlaveToMaster : MasterToSlave;
+                delimiter = StatusBytes.Length > 0 ? SlaveToMaster : MasterToSlave;
                 if (address.Length == LongAddressLength)
                 {
                     delimiter |= LongFrameBit;
@@ -206,8 +206,8 @@ namespace SharpAndroidLogic
             index += address.Length;
             frame[index++] = CommandNumber;
             frame[index++] = (byte)byteCount;
-            Array.Copy(ResponseCode, 0, frame, index, ResponseCode.Length);
-            index += ResponseCode.Length;
+            Array.Copy(StatusBytes, 0, frame, index, StatusBytes.Length);
+            index += StatusBytes.Length;
             Array.Copy(Data, 0, frame, index, Data.Length);
             index += Data.Length;
             frame[index] = ReceivedChecksum ?? ComputeChecksum(frame, checksumStart, index - checksumStart);

@@ -13,7 +13,7 @@ namespace SharpAndroidLogic
         {
             _command = command ?? throw new ArgumentNullException(nameof(command));
             // A frame without status bytes reads as response code 0 and normal device status.
-            var statusBytes = command.ResponseCode ?? new byte[] { };
+            var statusBytes = command.StatusBytes ?? new byte[] { };
             CommandStatus = new CommandStatus
             {
                 ResponseCode = statusBytes.Length > 0 ? statusBytes[0] : (byte)0x00,
