@@ -101,7 +101,7 @@ namespace RalnoNex {
       }
 
       private void ValidateText(object sender, TextChangedEventArgs e) {
-         if (!StringParser.ParseToStringSubstituteComma(mEdtValue.Text,
+         if (!StringParser.ParseToFloatSubstituteComma(mEdtValue.Text,
                 NumberStyles.Any, CultureInfo.InvariantCulture, out float newValue)) {
             // Unparsable text keeps the previous value and raises no ValueChanged.
             mTxtWarning.Visibility = ViewStates.Visible;

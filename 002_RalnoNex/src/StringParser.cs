@@ -5,7 +5,7 @@ namespace RalnoNex
 {
     public static class StringParser
     {
-        #region function 'ParseToStringSubstituteComma' -> recommended for parsing ALL float data
+        #region function 'ParseToFloatSubstituteComma' -> recommended for parsing ALL float data
         /// <summary>
         /// Converts the string representation of a number to its single-precision floating-point number equivalent.
         /// </summary>
@@ -14,7 +14,7 @@ namespace RalnoNex
         /// <param name="provider">Numeric format provider</param>
         /// <param name="result">the parsed float number</param>
         /// <returns>'true' if the parsing was completed succefully, 'false' otherwise</returns>
-        public static bool ParseToStringSubstituteComma(string stringToParse, NumberStyles style, IFormatProvider provider, out float result)
+        public static bool ParseToFloatSubstituteComma(string stringToParse, NumberStyles style, IFormatProvider provider, out float result)
         {
             // "3,5" becomes "3.5", so the provider must use '.' as its decimal separator.
             // "1,234.5" becomes "1.234.5" and fails. A null input throws instead of returning
@@ -25,9 +25,9 @@ namespace RalnoNex
         /// <summary>
         /// The same parse with the style and provider that the other callers pass.
         /// </summary>
-        public static bool ParseToStringSubstituteComma(string stringToParse, out float result)
+        public static bool ParseToFloatSubstituteComma(string stringToParse, out float result)
         {
-            return ParseToStringSubstituteComma(stringToParse, NumberStyles.Any, CultureInfo.InvariantCulture, out result);
+            return ParseToFloatSubstituteComma(stringToParse, NumberStyles.Any, CultureInfo.InvariantCulture, out result);
         }
         #endregion
     }

@@ -364,7 +364,7 @@ namespace RalnoNex.Fragments
             {
 
                 // Text that does not parse marks the field as an error and sends nothing.
-                if (!StringParser.ParseToStringSubstituteComma(mNdtTrimMin.Text, out float newValue))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtTrimMin.Text, out float newValue))
                 {
                     mNdtTrimMin.SetError(GetString(Resource.String.error_invalid_number));
                     return;
@@ -381,7 +381,7 @@ namespace RalnoNex.Fragments
             mBtnTrimMax.Click += (sender, e) =>
             {
 
-                if (!StringParser.ParseToStringSubstituteComma(mNdtTrimMax.Text, out float newValue))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtTrimMax.Text, out float newValue))
                 {
                     mNdtTrimMax.SetError(GetString(Resource.String.error_invalid_number));
                     return;

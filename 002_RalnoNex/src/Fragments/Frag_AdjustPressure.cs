@@ -95,7 +95,7 @@ namespace RalnoNex.Fragments
             {
                 // The getter reads the edit box, not the backing field, so it returns what the
                 // user typed, or null if that does not parse.
-                if (StringParser.ParseToStringSubstituteComma(mNdtTrimSuperior.Text, out float newValue))
+                if (StringParser.ParseToFloatSubstituteComma(mNdtTrimSuperior.Text, out float newValue))
                     return newValue;
 
                 return null;
@@ -118,7 +118,7 @@ namespace RalnoNex.Fragments
         {
             get
             {
-                if (StringParser.ParseToStringSubstituteComma(mNdtTrimInferior.Text, out float newValue))
+                if (StringParser.ParseToFloatSubstituteComma(mNdtTrimInferior.Text, out float newValue))
                     return newValue;
 
                 return null;
@@ -301,7 +301,7 @@ namespace RalnoNex.Fragments
             mBtnTrimInferior.Click += (sender, e) =>
             {
 
-                if (!StringParser.ParseToStringSubstituteComma(mNdtTrimInferior.Text, out float newValue))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtTrimInferior.Text, out float newValue))
                 {
                     mNdtTrimInferior.SetError(GetString(Resource.String.error_invalid_number));
                     return;
@@ -321,7 +321,7 @@ namespace RalnoNex.Fragments
             {
 
 
-                if (!StringParser.ParseToStringSubstituteComma(mNdtTrimSuperior.Text, out float newValue))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtTrimSuperior.Text, out float newValue))
                 {
                     mNdtTrimSuperior.SetError(GetString(Resource.String.error_invalid_number));
                     return;

@@ -608,7 +608,7 @@ namespace RalnoNex.Fragments
                 // value is checked first, and the first field that fails shows its error and sends
                 // nothing. The lower value is not checked against the upper one or against the
                 // limits.
-                if (!StringParser.ParseToStringSubstituteComma(mNdtSupRange.Text,
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtSupRange.Text,
                     NumberStyles.Any,
                     CultureInfo.InvariantCulture, out float supRange))
                 {
@@ -620,7 +620,7 @@ namespace RalnoNex.Fragments
                     mNdtSupRange.ClearError();
                 }
 
-                if (!StringParser.ParseToStringSubstituteComma(mNdtInfRange.Text,
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtInfRange.Text,
                     NumberStyles.Any,
                     CultureInfo.InvariantCulture, out float infRange))
                 {
@@ -667,7 +667,7 @@ namespace RalnoNex.Fragments
             {
                 // Same comma-tolerant parsing as the range inputs. On failure, nothing is sent and
                 // the panel stays open.
-                if (!StringParser.ParseToStringSubstituteComma(mNdtDamping.Text,
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtDamping.Text,
                     NumberStyles.Any, CultureInfo.InvariantCulture, out float damping))
                 {
                     mNdtDamping.SetError(GetString(Resource.String.error_TxtDamping));

@@ -484,8 +484,8 @@ namespace RalnoNex.Fragments
 
             // Both x and y must parse before the point counts as valid. A comma decimal separator
             // is accepted.
-            if (StringParser.ParseToStringSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x) &&
-                StringParser.ParseToStringSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
+            if (StringParser.ParseToFloatSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x) &&
+                StringParser.ParseToFloatSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
             {
                 pointEditor.ClearError('x');
                 pointEditor.ClearError('y');
@@ -494,10 +494,10 @@ namespace RalnoNex.Fragments
             }
             // Only non-empty fields that fail to parse are flagged. An empty field just makes the
             // point skip without an error mark.
-            if (pointEditor.XPoint != "" && !StringParser.ParseToStringSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x))
+            if (pointEditor.XPoint != "" && !StringParser.ParseToFloatSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x))
                 pointEditor.SetError('x');
 
-            if (pointEditor.YPoint != "" && !StringParser.ParseToStringSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
+            if (pointEditor.YPoint != "" && !StringParser.ParseToFloatSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
                 pointEditor.SetError('y');
 
             return false;

@@ -274,7 +274,7 @@ namespace RalnoNex.Fragments
             {
                 // A comma in the input is accepted in place of the decimal point. If parsing
                 // fails, the error is shown, nothing is sent and the panel stays open.
-                if (!StringParser.ParseToStringSubstituteComma(mNdtSensorOffset.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out float newValue))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtSensorOffset.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out float newValue))
                 {
                     mNdtSensorOffset.SetError(GetString(Resource.String.devrg_invalidGeneric));
                     return;

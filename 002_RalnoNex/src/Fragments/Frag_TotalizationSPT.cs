@@ -437,13 +437,13 @@ namespace RalnoNex.Fragments
                 // Both numbers must parse before anything is sent. On the first failure an error
                 // is shown on that field and nothing is written. The parser name implies a comma
                 // is accepted as the decimal sign, with invariant culture.
-                if (!StringParser.ParseToStringSubstituteComma(mNdtMaxFlow.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float maxFlow))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtMaxFlow.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float maxFlow))
                 {
                     mNdtMaxFlow.SetError(GetText(Resource.String.error_emptyOrInvalidValue));
                     return;
                 }
                 mNdtMaxFlow.ClearError();
-                if (!StringParser.ParseToStringSubstituteComma(mNdtIncrement.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float increment))
+                if (!StringParser.ParseToFloatSubstituteComma(mNdtIncrement.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out float increment))
                 {
                     mNdtIncrement.SetError(GetText(Resource.String.error_emptyOrInvalidValue));
                     return;

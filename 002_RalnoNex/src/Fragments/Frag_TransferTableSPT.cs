@@ -365,15 +365,15 @@ namespace RalnoNex.Fragments
 			if (!pointEditor.mNdtXPoint.Enabled || !pointEditor.mNdtYPoint.Enabled)
 				return false;
 
-			if (StringParser.ParseToStringSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x)
-				&& StringParser.ParseToStringSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y)) {
+			if (StringParser.ParseToFloatSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x)
+				&& StringParser.ParseToFloatSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y)) {
 				pointEditor.ClearError('x');
 				pointEditor.ClearError('y');
 				return true;
 			} else {
-				if (pointEditor.XPoint != "" && !StringParser.ParseToStringSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x))
+				if (pointEditor.XPoint != "" && !StringParser.ParseToFloatSubstituteComma(pointEditor.XPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out x))
 					pointEditor.SetError('x');
-				if (pointEditor.YPoint != "" && !StringParser.ParseToStringSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
+				if (pointEditor.YPoint != "" && !StringParser.ParseToFloatSubstituteComma(pointEditor.YPoint, NumberStyles.Any, CultureInfo.InvariantCulture, out y))
 					pointEditor.SetError('y');
 				return false;
 			}

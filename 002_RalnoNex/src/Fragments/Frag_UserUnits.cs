@@ -242,14 +242,14 @@ namespace RalnoNex.Fragments
 			// an error at a time. The editor collapses only once both values parse.
 			mBtnSendUserUnitsOpts.Click += (object sender, EventArgs e) => {
 				Single sup, inf;
-				if (!StringParser.ParseToStringSubstituteComma(mNdtSupValue.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out sup)) {
+				if (!StringParser.ParseToFloatSubstituteComma(mNdtSupValue.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out sup)) {
 					mNdtSupValue.SetError(this.Resources.GetString(Resource.String.user_units_error_sup));
 					return;
 				}
 
 				mNdtSupValue.ClearError();
 
-				if (!StringParser.ParseToStringSubstituteComma(mNdtInfValue.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out inf)) {
+				if (!StringParser.ParseToFloatSubstituteComma(mNdtInfValue.Text, NumberStyles.Any, CultureInfo.InvariantCulture, out inf)) {
 					mNdtInfValue.SetError(this.Resources.GetString(Resource.String.user_units_error_inf));
 					return;
 				}
