@@ -308,7 +308,7 @@ namespace RalnoNex.Fragments
         // a slow reply stretches the interval rather than stacking requests. RefreshRate is read
         // each cycle, so a new rate applies from the next poll. A stop during the read has
         // disposed the timer, which ends the chain.
-        try { _timer.Change(RefreshRate * 1000, -1); }
+        try { _timer.Change(RefreshRate * 1000, Timeout.Infinite); }
         catch (ObjectDisposedException) { }
       }
       else
@@ -331,7 +331,7 @@ namespace RalnoNex.Fragments
         // The device variable always polls every DEFAULT_REFRESH_RATE seconds (4 s); the user's
         // RefreshRate does not apply here. A stop during the read has disposed the timer, which
         // ends the chain.
-        try { _timerDeviceVar.Change(DEFAULT_REFRESH_RATE * 1000, -1); }
+        try { _timerDeviceVar.Change(DEFAULT_REFRESH_RATE * 1000, Timeout.Infinite); }
         catch (ObjectDisposedException) { }
       }
       else
@@ -557,8 +557,8 @@ namespace RalnoNex.Fragments
       // Due time 0 fires the first read at once; period -1 makes the timer one-shot, with
       // re-arming done in the callback.
       // Started only once _timer is set: the callback re-arms it and may run at once.
-      _timer = new Timer(_readVariables, null, Timeout.Infinite, -1);
-      _timer.Change(0, -1);
+      _timer = new Timer(_readVariables, null, Timeout.Infinite, Timeout.Infinite);
+      _timer.Change(0, Timeout.Infinite);
     }
 
     private void ToggleMonitoringDeviceVar(object sender, EventArgs e)
@@ -597,8 +597,8 @@ namespace RalnoNex.Fragments
       // The logged RefreshRate is not the interval this timer uses.
       Log.Debug(TAG, "++++++NEW DEVICE VAR TIMER:" + this.RefreshRate.ToString() + "SECONDS");
       // Started only once _timerDeviceVar is set: the callback re-arms it and may run at once.
-      _timerDeviceVar = new Timer(_readDeviceVar, null, Timeout.Infinite, -1);
-      _timerDeviceVar.Change(0, -1);
+      _timerDeviceVar = new Timer(_readDeviceVar, null, Timeout.Infinite, Timeout.Infinite);
+      _timerDeviceVar.Change(0, Timeout.Infinite);
     }
 
     private void OnTabChanged(int currentPosition, int newPosition)

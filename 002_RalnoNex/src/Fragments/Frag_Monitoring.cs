@@ -296,8 +296,8 @@ namespace RalnoNex.Fragments
         {
             Log.Debug(TAG, "++++++NEW TIMER:" + _refreshRate.ToString() + "SECONDS");
             // Started only once _timer is set: the callback re-arms _timer and may run at once.
-            _timer = new Timer(_readVariables, null, Timeout.Infinite, -1);
-            _timer.Change(0, -1);
+            _timer = new Timer(_readVariables, null, Timeout.Infinite, Timeout.Infinite);
+            _timer.Change(0, Timeout.Infinite);
         }
 
         /// <summary>
@@ -361,7 +361,7 @@ namespace RalnoNex.Fragments
                 // Rescheduled only while monitoring. Otherwise the callback disposes the timer, so
                 // a callback that was already queued ends the chain, as does a stop that disposed
                 // the timer during the read.
-                try { _timer.Change(_refreshRate * 1000, -1); }
+                try { _timer.Change(_refreshRate * 1000, Timeout.Infinite); }
                 catch (ObjectDisposedException) { }
             }
             else
