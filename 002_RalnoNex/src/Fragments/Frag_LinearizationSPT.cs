@@ -13,7 +13,7 @@ using System.Runtime.ConstrainedExecution;
 
 using AlertDialog = Android.App.AlertDialog;
 using AndroidResource = Android.Resource;
-using Debug = Android.Util.Log;
+using Log = Android.Util.Log;
 using Fragment = Android.Support.V4.App.Fragment;
 
 using SharpAndroidLogic;
@@ -528,7 +528,7 @@ namespace RalnoNex.Fragments
 
 
             }
-            catch { Debug.Debug(TAG, "COULD NOT READ POINT!"); }
+            catch { Log.Debug(TAG, "COULD NOT READ POINT!"); }
         }
 
         /// <summary>
@@ -548,7 +548,7 @@ namespace RalnoNex.Fragments
                 _points[ptDisplayer.PointIndex.Value, 1] = yPoint;
 
             }
-            catch { Debug.Debug(TAG, "EXCEPTION - COULD NOT SET POINT!"); }
+            catch { Log.Debug(TAG, "EXCEPTION - COULD NOT SET POINT!"); }
         }
 
         #endregion
