@@ -62,7 +62,7 @@ namespace RalnoNex {
 
         void SetActivationToast () {
 			// Add custom layout if API doesn't have it
-			if ((int) Build.VERSION.SdkInt < (int) BuildVersionCodes.R) {
+			if (Build.VERSION.SdkInt < BuildVersionCodes.R) {
 
 				// Create new toast with custom layout
 				SharpActivatedToast = new Android.Widget.Toast(this) { Duration = Android.Widget.ToastLength.Long };			

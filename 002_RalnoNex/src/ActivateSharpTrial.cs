@@ -98,7 +98,7 @@ namespace RalnoNex
         {
             // Below API 30 the toast uses the custom layout; from API 30 the platform restricts
             // custom toast views, so a plain text toast is built instead.
-            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.R)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.R)
             {
                 SharpTrialActivatedToast = new Toast(this)
                 {

@@ -32,12 +32,12 @@ namespace RalnoNex
             Configuration configuration = resources.Configuration;
             // On API 16 and below the shared Resources are updated in place. Above 16 a new
             // context is returned, and the caller must use it.
-            if ((int)Build.VERSION.SdkInt <= 16)
+            if (Build.VERSION.SdkInt <= BuildVersionCodes.JellyBean)
             {
                 configuration.Locale = locale;
                 resources.UpdateConfiguration(configuration, resources.DisplayMetrics);
             }
-            else if ((int)Build.VERSION.SdkInt > 16)
+            else if (Build.VERSION.SdkInt > BuildVersionCodes.JellyBean)
             {
                 configuration.SetLocale(locale);
                 activityContext = activityContext.CreateConfigurationContext(configuration);

@@ -57,6 +57,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        JellyBean = 16,
         M = 23,
         O = 26,
         P = 28,
